@@ -1,0 +1,73 @@
+using UnityEngine;
+using Serializables;
+using StateMachineNS;
+using TimerNS;
+using VEC2;
+
+/// <summary>
+/// Boss eye attack: it does not sweep a hitbox. SpawnLaser fires a blast ray and ends the attack
+/// timer early.
+/// </summary>
+public class AngeleyeActionCtrl : EnemyActionCtrl {
+	public float blastSpeed = 5;
+	public GameObject fireball;
+	public AngelBossEntity Angel {
+		get { return entity as AngelBossEntity; }
+	}
+
+	public override void Attack() {
+		if (!Angel) { return; }
+		StateMachine actionState = Angel.actionState;
+		// Unlike the base attack, this does not check CanSwitchTo, so it forces the ATTACK state.
+		if (isAttacking) { return; }
+
+		actionState.SwitchToState("ATTACK");
+		isAttacking = true;
+		attackHitBox = null;
+		float attackTime = actionTime;
+		if (Enemy.Stats.SPD != 0) { attackTime = actionTime / Enemy.Stats.SPD; }
+
+		atkTimerInst = Angel.Timer.SetTimeout(() => {
+			actionState.SwitchToState("POSTATTACK");
+			float postAtkTime = actionCoolDown;
+			// Shooting is turned off as soon as the attack phase ends.
+			Angel.canShoot = false;
+			if (Enemy.Stats.SPD != 0) { postAtkTime = actionCoolDown / Enemy.Stats.SPD; }
+
+			Enemy.Timer.SetTimeout(() => {
+				isAttacking = false;
+				actionState.SwitchToState("IDLE");
+			}, postAtkTime, TimeProcessMode.IDLE);
+		}, (t) => {
+		}, attackTime, TimeProcessMode.IDLE);
+	}
+
+	public virtual void SpawnLaser() {
+		GameObject newFireball = Instantiate(fireball);
+		if (!newFireball) { return; }
+		AngeleyeMoveCtrl angelMoveCtrl = Angel.MoveCtrl as AngeleyeMoveCtrl;
+
+		var angelEyes = GameObject.Find("AngelEye");
+
+		newFireball.transform.SetParent(angelEyes.transform.parent);
+
+		BlastRay mover = newFireball.GetComponentInChildren<BlastRay>();
+		// The ray direction points from the target to the eye; its angle sets the spawn rotation.
+		mover.rotation = transform.position - angelMoveCtrl.target.position;
+		mover.spread = Enemy.Stats.SPD * blastSpeed;
+		// Multiplies the prefab's own power, so the prefab value acts as a per-ray scale on ATK.
+		mover.atkPower *= Enemy.Stats.ATK;
+		mover.emotion = Enemy.CurrentEmotion;
+		mover.isDead = false;
+
+		Quaternion currAngle = mover.transform.rotation;
+		mover.transform.Rotate(new Vector3(0, 0, mover.rotation.Angle()));
+		mover.transform.position = fireball.transform.position;
+		// The ray starts at zero width and height.
+		mover.transform.localScale = new Vector3(0, 0, 1);
+		newFireball.SetActive(true);
+
+		// Completing the attack timer right away moves straight to POSTATTACK and its cooldown.
+		atkTimerInst?.manager?.ForceCompleteInstance(atkTimerInst);
+	}
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class FadeIn : MonoBehaviour
+{
+
+    public Animator haveFun;
+    void Start()
+    {
+        haveFun.SetTrigger("Start");
+    }
+
+}
