@@ -1,7 +1,6 @@
 using UnityEngine;
 using Serializables;
 using StateMachineNS;
-using TimerNS;
 using VEC2;
 
 /// <summary>

@@ -2,7 +2,6 @@ using System.Linq;
 using UnityEngine;
 using Serializables;
 using System.Collections.Generic;
-using TimerNS;
 using StateMachineNS;
 
 /// <summary>

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using static EntitiesNS;
+using EntitiesNS;
 using Cinemachine;
-using static SignalBusNS;
+using SignalBusNS;
 
 /// <summary>
 /// Emotion-coloured projectile that dies on its first hit or touch, then fades out over 0.35 s and

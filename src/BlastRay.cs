@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using GameObjectExt;
-using static EntitiesNS;
-using static SignalBusNS;
+using EntitiesNS;
+using SignalBusNS;
 
 /// <summary>
 /// Ray spawned below the AngelEye and aimed at the Player; it widens each frame and is destroyed

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Windows;
 using Object = UnityEngine.Object;
 using Random = System.Random;
 using static GameManager;

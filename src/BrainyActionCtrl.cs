@@ -1,5 +1,4 @@
 using StateMachineNS;
-using TimerNS;
 
 /// <summary>
 /// An enemy whose attack is a single timed explosion rather than a hitbox sweep.

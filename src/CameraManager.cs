@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Playables;
 using Cinemachine;
 using System.Collections.Generic;
 using System;

@@ -13,7 +13,7 @@ public class CollisionCtrl : MonoBehaviour
         ColliderLayerComp[] colliderOutputs = GetComponentsInChildren<ColliderLayerComp>(true);
         foreach (ColliderLayerComp colLayerComp in colliderOutputs)
         {
-            if (!colLayerComp.collLayers.ContainsKey(n))
+            if (!colLayerComp.collisionLayers.Contains(n))
             {
                 continue;
             }

@@ -1,6 +1,6 @@
 using GameObjectExt;
 using UnityEngine;
-using static EntitiesNS;
+using EntitiesNS;
 
 /// <summary>
 /// A hit interraction that makes the book disappear after a certain amount of time.

@@ -6,9 +6,7 @@ using yaSingleton;
 using Managers;
 using EntitiesNS;
 using EmotionNS;
-using SignalsNS;
 using StateMachineNS;
-using CollisionNS;
 
 public class EllieActionCtrl : BaseActionCtrl
 {

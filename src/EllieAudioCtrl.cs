@@ -1,4 +1,3 @@
-using CollisionNS;
 using EntitiesNS;
 using GameObjectExt;
 using UnityEngine;

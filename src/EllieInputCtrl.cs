@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.InputSystem;
 using PlayerInputsNS;
-using SignalsNS;
 using System.Linq;
 using GameObjectExt;
 using EmotionNS;

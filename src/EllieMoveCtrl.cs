@@ -1,7 +1,6 @@
 using EntitiesNS;
 using GameObjectExt;
 using PlayerInputsNS;
-using SignalsNS;
 using StateMachineNS;
 using UnityEngine;
 using System.Collections.Generic;

@@ -2,7 +2,7 @@ using UnityEngine;
 
 
 
-using static EntitiesNS;
+using EntitiesNS;
 using UnityEngine.Rendering.Universal;
 
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using StateMachineNS;
-using TimerNS;
 using Managers;
 using EntitiesNS;
 using GameObjectExt;

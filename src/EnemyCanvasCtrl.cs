@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using TimerNS;
 
 /// <summary>
 /// Shows and hides an enemy's HUD; the HUD starts hidden and hides again when the enemy goes off

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using EntitiesNS;
 using GameObjectExt;
 using SignalBusNS;
-using Timer;
 using UnityEngine;
 
 /// <summary>

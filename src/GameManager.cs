@@ -194,7 +194,7 @@ public class GameManager : MonoBehaviour {
     /// Steps offset places around the eight directions, wrapping with MOD; offset 1 from east gives
     /// south-east, offset -1 from north gives north-west.
     /// </summary>
-    public static Vector2 GetDirectionNext(Vector2 dir, int offset) {
+    public static Vector2 GetDirectionNext(Vector2 dir, int offset = 1) {
         var forcedDir = ForceConvertVector(dir);
         int ind = GetDirectionIndex(forcedDir.normalized);
         return Directions[(ind + offset).MOD(Directions.Length)];
@@ -279,6 +279,9 @@ public class GameManager : MonoBehaviour {
     7: (-1, RATIO) NORTH_WEST
     8: OTHER
      */
+    public const int DIR_IND_TOP = 0, DIR_IND_TOP_RIGHT = 1, DIR_IND_RIGHT = 2, DIR_IND_BOTTOM_RIGHT = 3,
+        DIR_IND_BOTTOM = 4, DIR_IND_BOTTOM_LEFT = 5, DIR_IND_LEFT = 6, DIR_IND_TOP_LEFT = 7;
+
     public static int GetDirectionIndex(Vector2 dir) {
         return GetDirectionIndex(dir, isometricRatio);
     }

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using static EntitiesNS;
+using EntitiesNS;
 
 public class HPPackInteractableObject : PackInteractableObject
 {

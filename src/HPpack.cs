@@ -1,11 +1,8 @@
 using System.Collections;
 using Managers;
 using UnityEngine;
-using UnityEngine.Serialization;
 using yaSingleton;
 using UnityEngine.SceneManagement;
-using Character_Entities;
-using UnityEngine.Playables;
 
 /// <summary>
 /// Health pickup sitting under a parent orb object; interacting heals the interactor and removes

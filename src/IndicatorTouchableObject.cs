@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-using static EntitiesNS;
+using EntitiesNS;
 using System;
 
 /// <summary>

@@ -8,7 +8,6 @@ using StateMachineNS;
 using SignalBusNS;
 using EntitiesNS;
 using VEC2;
-using COLOR;
 using Serializables;
 
 public class JoseMoveCtrl : EnemyMoveCtrl

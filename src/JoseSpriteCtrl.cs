@@ -3,7 +3,6 @@ using UnityEngine;
 using Serializables;
 using GameObjectExt;
 using EntitiesNS;
-using COLOR;
 
 public class JoseSpriteCtrl : EnemySpriteCtrl
 {

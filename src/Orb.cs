@@ -1,11 +1,7 @@
-using Character_Entities;
 using Managers;
 using UnityEngine;
 using yaSingleton;
-using UnityEngine.UIElements;
 using Slider = UnityEngine.UI.Slider;
-using yaGUI;
-using yaUtil;
 using UnityEngine.SceneManagement;
 
 /// <summary>

@@ -1,5 +1,5 @@
 using UnityEngine;
-using static EntitiesNS;
+using EntitiesNS;
 using UnityEngine.Rendering.Universal;
 
 /// <summary>

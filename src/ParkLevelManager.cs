@@ -2,7 +2,6 @@ using UnityEngine;
 using SignalBusNS;
 using Cinemachine;
 using UnityEngine.SceneManagement;
-using UnityEngine.PlayerLoop;
 
 
 /// <summary>

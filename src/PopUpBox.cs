@@ -1,5 +1,4 @@
 using System.Runtime.CompilerServices;
-using QuantumTek.QuantumInventory;
 using Serializables;
 using SignalBusNS;
 using UnityEngine;

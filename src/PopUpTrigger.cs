@@ -2,9 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.Events;
 using System.Linq;
-using QuantumTek.QuantumDialogue;
 using EntitiesNS;
-using DialogueNS;
 
 /// <summary>
 /// Raises its event at most once; after firing, every touch returns false.

@@ -5,9 +5,7 @@ using UnityEngine;
 
 using EntitiesNS;
 using VEC2;
-using CURVE;
 using GameObjectExt;
-using COLOR;
 
 public class ProjectileMoveCtrl : BaseMoveCtrl
 {

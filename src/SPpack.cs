@@ -1,11 +1,8 @@
 using System.Collections;
 using Managers;
 using UnityEngine;
-using UnityEngine.Serialization;
 using yaSingleton;
 using UnityEngine.SceneManagement;
-using Character_Entities;
-using UnityEngine.Playables;
 
 /// <summary>
 /// Skill point pickup: adds SP to Ellie and removes the parent after a second.

@@ -5,7 +5,6 @@ using UnityEngine;
 using GameObjectExt;
 using EntitiesNS;
 using Serializables;
-using COLOR;
 using UnityEngine.Rendering;
 
 public class WispSpriteCtrl : BaseSpriteCtrl

@@ -1,0 +1,57 @@
+// Stand-in for Unity's Physics2D module and core (ContactFilter2D, RaycastHit2D, LayerMask, Bounds):
+// plain values read as Unity reads them.
+namespace UnityEngine
+{
+    /// <summary>A default filter (new ContactFilter2D()) filters nothing out except trigger colliders.</summary>
+    public struct ContactFilter2D
+    {
+        public bool useTriggers;
+        public bool useLayerMask;
+        public LayerMask layerMask;
+
+        /// <summary>A filter that lets everything through, triggers included.</summary>
+        public static ContactFilter2D NoFilter() => new ContactFilter2D { useTriggers = true };
+
+        internal bool Accepts(Collider2D c) =>
+            (useTriggers || !c.isTrigger) && (!useLayerMask || ((1 << c.gameObject.layer) & layerMask) != 0);
+    }
+
+    public struct RaycastHit2D
+    {
+        internal RaycastHit2D(Collider2D collider, Vector2 point, Vector2 normal, float distance)
+        {
+            this.collider = collider;
+            this.point = point;
+            this.normal = normal;
+            this.distance = distance;
+        }
+
+        public Collider2D collider { get; }
+        public Vector2 point { get; }
+        public Vector2 normal { get; }
+        /// <summary>How far the cast shape travelled before touching (0 when it started overlapping).</summary>
+        public float distance { get; }
+    }
+
+    public struct LayerMask
+    {
+        int mask;
+
+        public int value { get => mask; set => mask = value; }
+
+        public static implicit operator int(LayerMask m) => m.mask;
+        public static implicit operator LayerMask(int value) => new LayerMask { mask = value };
+    }
+
+    public struct Bounds
+    {
+        public Bounds(Vector3 center, Vector3 size)
+        {
+            this.center = center;
+            extents = new Vector3(size.x / 2f, size.y / 2f, size.z / 2f);
+        }
+
+        public Vector3 center { get; set; }
+        public Vector3 extents { get; set; }
+    }
+}
