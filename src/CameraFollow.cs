@@ -26,7 +26,7 @@ public class CameraFollow : MonoBehaviour
             
             var currentVelocity = (targetPos - transform.position) * moveSpeed;
             // A one-second smooth time, advanced by this frame's deltaTime.
-            transform.position = Vector3.SmoothDamp(transform.position, targetPos, ref currentVelocity, 1f, Time.deltaTime);
+            transform.position = Vector3.SmoothDamp(transform.position, targetPos, ref currentVelocity, 1f, Mathf.Infinity, Time.deltaTime);
         }
         
         

@@ -38,6 +38,11 @@ public class ColliderLayerComp : MonoBehaviour
     /// </summary>
     private List<string> disabledTargets = new List<string>();
 
+    /// <summary>
+    /// Carried layers switched off for now (DisableCollisionForLayer).
+    /// </summary>
+    private List<string> disabledLayers = new List<string>();
+
     private List<Action<Collider2D>> enterListeners = new List<Action<Collider2D>>();
     private List<Action<Collider2D>> stepListeners = new List<Action<Collider2D>>();
     private List<Action<Collider2D>> exitListeners = new List<Action<Collider2D>>();
@@ -73,12 +78,12 @@ public class ColliderLayerComp : MonoBehaviour
 
         if (layers == null || layers.Length == 0)
         {
-            return other.collisionLayers.Exists(IsTargetEnabled);
+            return other.collisionLayers.Exists(l => other.Carries(l) && IsTargetEnabled(l));
         }
 
         foreach (string layer in layers)
         {
-            if (!other.collisionLayers.Contains(layer))
+            if (!other.Carries(layer))
             {
                 return false;
             }
@@ -145,16 +150,26 @@ public class ColliderLayerComp : MonoBehaviour
     }
 
     /// <summary>
-    /// The aggro boxes' name for the same switch as DisableCollisionForTarget.
+    /// Stops this collider counting as carrying the layer, for the others' checks, until it is
+    /// enabled again (the aggro boxes call it with "player", which they do not carry); what this
+    /// collider collides with stays as it is.
     /// </summary>
     public void DisableCollisionForLayer(string layer)
     {
-        DisableCollisionForTarget(layer);
+        if (!disabledLayers.Contains(layer))
+        {
+            disabledLayers.Add(layer);
+        }
     }
 
     public void EnableCollisionForLayer(string layer)
     {
-        EnableCollisionForTarget(layer);
+        disabledLayers.Remove(layer);
+    }
+
+    private bool Carries(string layer)
+    {
+        return collisionLayers.Contains(layer) && !disabledLayers.Contains(layer);
     }
 
     private bool IsTargetEnabled(string layer)

@@ -557,12 +557,12 @@ public class EllieEntity : EntitiesNS.CharacterEntity
       return true;
    }
    /// <summary>
-   /// Emotion does not decay when the "infiniteEmotions" pref is "yes", or when the current
+   /// Emotion does not decay when the "emotionsInfinite" pref is "yes", or when the current
    /// emotion's "Unlocked" pref is 1. It also does not decay during HURT or DEAD.
    /// </summary>
    public override bool LoseEmotion(float amt)
    {
-      if (PlayerPrefs.HasKey("infiniteEmotions") && PlayerPrefs.GetString("infiniteEmotions")=="yes")
+      if (PlayerPrefs.HasKey("emotionsInfinite") && PlayerPrefs.GetString("emotionsInfinite")=="yes")
       {
          return false;
       }

@@ -59,7 +59,7 @@ public class EllieMoveCtrl : BaseMoveCtrl
         // Hurt, dying and breathing freeze all movement logic, including the dash and direction
         // signals below.
         if (actionState.isCurrentState("HURT")) return;
-        if (actionState.isCurrentState("DIE")) return;
+        if (actionState.isCurrentState("DEAD")) return;
         if (actionState.isCurrentState("BREATHE")) return;
 
         // handle motion

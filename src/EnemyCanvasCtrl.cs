@@ -36,8 +36,10 @@ public class EnemyCanvasCtrl : BaseCanvasCtrl {
 	}
 
 	public void ShowEnemyHUD() {
+		enemyHUD.SetActive(true);
 	}
 
 	public void HideEnemyHUD() {
+		enemyHUD.SetActive(false);
 	}
 }

@@ -101,7 +101,7 @@ public class EyeballActionCtrl : EnemyActionCtrl
 
         GameManager.Timer.SetTimeout(() =>
         {
-            if (projectile.isDead) projectile.Die();
+            if (!projectile.isDead) projectile.Die();
         }, projectile.lifeTime);
     }
 }

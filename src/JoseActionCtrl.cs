@@ -9,11 +9,7 @@ using UnityEngine;
 /// </summary>
 public class JoseActionCtrl : EnemyActionCtrl
 {
-    /// <summary>
-    /// Declared virtual, not override, so calling through an EnemyActionCtrl reference does not
-    /// reach this version.
-    /// </summary>
-    public virtual void Attack()
+    public override void Attack()
     {
         if (!Enemy) return;
         if (Enemy.IsAttacking()) return;
