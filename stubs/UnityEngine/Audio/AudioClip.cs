@@ -6,7 +6,6 @@ namespace UnityEngine
         /// <summary>Seconds; 0 means unknown, and a source playing it then stays playing until Stop.</summary>
         public float length { get; set; }
 
-        public AudioClip() { }
         public AudioClip(string name, float length = 0f) { this.name = name; this.length = length; }
     }
 }

@@ -17,13 +17,11 @@ namespace UnityEngine
 
         public bool CompareTag(string tag) => owner.CompareTag(tag);
         public T GetComponent<T>() => owner.GetComponent<T>();
-        public Component GetComponent(Type type) => owner.GetComponent(type);
         public bool TryGetComponent<T>(out T component) => owner.TryGetComponent(out component);
         public T[] GetComponents<T>() => owner.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => owner.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => owner.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>(bool includeInactive = false) => owner.GetComponentInParent<T>(includeInactive);
-        public void SendMessage(string methodName, object value = null) => owner.SendMessage(methodName, value);
     }
 
     public class Behaviour : Component
@@ -49,9 +47,6 @@ namespace UnityEngine
     {
         /// <summary>Runs the routine at once up to its first yield; the frame loop resumes it.</summary>
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
-        public void StopCoroutine(Coroutine routine) => Engine.StopCoroutines(c => c == routine);
-        public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(c => c.owner == this && c.routine == routine);
-        public void StopAllCoroutines() => Engine.StopCoroutines(c => c.owner == this);
 
         public static void print(object message) => Debug.Log(message);
     }

@@ -15,13 +15,7 @@ namespace UnityEngine
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
-
-        public GameObject(string name, params Type[] components) : this(name, true)
-        {
-            foreach (var t in components) AddComponent(t);
-        }
 
         internal GameObject(string name, bool withTransform)
         {
@@ -88,8 +82,6 @@ namespace UnityEngine
                 if (c is T t) return t;
             return default;
         }
-
-        public Component GetComponent(Type type) => components.Find(type.IsInstanceOfType);
 
         public bool TryGetComponent<T>(out T component)
         {
@@ -166,8 +158,6 @@ namespace UnityEngine
 
         public static GameObject FindGameObjectWithTag(string tag) =>
             Engine.objects.Find(go => !go.destroyed && go.activeInHierarchy && go.tag == tag);
-
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
 
         public static GameObject[] FindGameObjectsWithTag(string tag) =>
             Engine.objects.Where(go => !go.destroyed && go.activeInHierarchy && go.tag == tag).ToArray();

@@ -10,7 +10,6 @@ namespace UnityEngine.Events
         private readonly List<UnityAction<T0>> _listeners = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) => _listeners.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => _listeners.Remove(call);
 
         /// <summary>Calls every listener in the order added (a snapshot, so listeners may add or remove).</summary>
         public void Invoke(T0 arg0)

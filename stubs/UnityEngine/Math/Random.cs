@@ -10,8 +10,6 @@ namespace UnityEngine
         /// <summary>Restarts the sequence from a seed (tests use it for repeatable runs).</summary>
         public static void InitState(int seed) { rng = new System.Random(seed); }
 
-        public static float value => (float)rng.NextDouble();
-
         public static float Range(float minInclusive, float maxInclusive) =>
             minInclusive + (float)rng.NextDouble() * (maxInclusive - minInclusive);
 

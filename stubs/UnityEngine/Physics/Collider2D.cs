@@ -130,10 +130,6 @@ namespace UnityEngine
             return results.Count;
         }
 
-        /// <summary>Unity's no-filter form: triggers are hit (Physics2D.queriesHitTriggers is on by default).</summary>
-        public int Cast(Vector2 direction, List<RaycastHit2D> results, float distance = float.PositiveInfinity, bool ignoreSiblingColliders = true) =>
-            Cast(direction, ContactFilter2D.NoFilter(), results, distance, ignoreSiblingColliders);
-
         /// <summary>
         /// Moves this shape's bounds along direction up to distance and reports every collider in the
         /// way, nearest first. Colliders already overlapping at the start are hit at distance 0.

@@ -9,9 +9,6 @@ namespace UnityEngine
         public bool useLayerMask;
         public LayerMask layerMask;
 
-        /// <summary>A filter that lets everything through, triggers included.</summary>
-        public static ContactFilter2D NoFilter() => new ContactFilter2D { useTriggers = true };
-
         internal bool Accepts(Collider2D c) =>
             (useTriggers || !c.isTrigger) && (!useLayerMask || ((1 << c.gameObject.layer) & layerMask) != 0);
     }
@@ -36,8 +33,6 @@ namespace UnityEngine
     public struct LayerMask
     {
         int mask;
-
-        public int value { get => mask; set => mask = value; }
 
         public static implicit operator int(LayerMask m) => m.mask;
         public static implicit operator LayerMask(int value) => new LayerMask { mask = value };
