@@ -100,6 +100,8 @@ public class AngelBossEntity : BaseBossEntity
             State.IDLE, State.DEAD
         }.Select(st => st.ToString()).ToArray());
 
+        actionState.ConnectStates(new[] { State.MOVE, State.ATTACK, State.POSTATTACK }.Select(st => st.ToString()).ToArray(), State.DEAD.ToString());
+
         actionState.ConnectStates(State.MOVE.ToString(), new[]
         {
             State.IDLE, State.ATTACK, State.BLOCK, State.RANGE

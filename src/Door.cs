@@ -22,10 +22,11 @@ public class Door: MonoBehaviour, IInteractables
     }
     
     /// <summary>
-    /// Interacted is never set here, so repeated presses within the delay queue more scene loads.
+    /// Sets Interacted, so presses within the delay queue no second scene load.
     /// </summary>
     public bool Interact(Interactor interactor)
     {
+        Interacted = true;
         if (animator)
         {
             animator.Play("doorOpen");

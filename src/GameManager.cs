@@ -212,12 +212,8 @@ public class GameManager : MonoBehaviour {
         var preDirections = PreDirections;
         var directions = Directions;
 
-        // The loop runs one extra pass (i == Length) so the last sector, from north-west back
-        // round to north, is also checked.
-        for (int i = 0; i <= directions.Length; i++) {
-            int ind = i.MOD(directions.Length);
-            int nextInd = (i + 1).MOD(directions.Length);
-            // Exact matches against either table return at once, before the sector tests.
+        // Exact matches against either table return at once, before the sector tests.
+        for (int ind = 0; ind < directions.Length; ind++) {
             if (PreDirections[ind] == dir) {
                 return directions[ind];
             }
@@ -225,7 +221,13 @@ public class GameManager : MonoBehaviour {
             if (Directions[ind] == dir) {
                 return directions[ind];
             }
+        }
 
+        // The loop runs one extra pass (i == Length) so the last sector, from north-west back
+        // round to north, is also checked.
+        for (int i = 0; i <= directions.Length; i++) {
+            int ind = i.MOD(directions.Length);
+            int nextInd = (i + 1).MOD(directions.Length);
             float deg1 = preDirections[ind].Angle();
             float deg2 = preDirections[nextInd].Angle();
 

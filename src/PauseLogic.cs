@@ -28,7 +28,7 @@ public class PauseLogic : MonoBehaviour
                 {
                     Destroy(i);
                 }
-                GameObject.FindGameObjectWithTag("PlayStateManager").GetComponent<PlayStateManager>().isPaused = true;
+                GameManager.PlayState.isPaused = true;
 
                 // A time scale of 0 freezes physics and scaled time, but Update still runs, so
                 // Escape can still resume.
@@ -49,7 +49,7 @@ public class PauseLogic : MonoBehaviour
         Time.timeScale = 1f;
         isPaused = false;
         pauseScreen.SetActive(false);
-        GameObject.FindGameObjectWithTag("PlayStateManager").GetComponent<PlayStateManager>().isPaused = false;
+        GameManager.PlayState.isPaused = false;
     }
 
     public void ExitDesktop()

@@ -76,11 +76,11 @@ public class Spawner : MonoBehaviour
         // The integer Range excludes its maximum, so the roll is in [0, totalWeight).
         int randomWeight = Random.Range(0, totalWeight);
 
-        // This walks the cumulative weights. With weights 3 and 5 (total 8), rolls 0–3 pick the
-        // first entry and 4–7 the second.
+        // This walks the cumulative weights. With weights 3 and 5 (total 8), rolls 0–2 pick the
+        // first entry and 3–7 the second.
         foreach (SpawnableEntity entity in SpawnableEntities)
         {
-            if(randomWeight <= entity.weight)
+            if(randomWeight < entity.weight)
             {
                 return entity;
             }

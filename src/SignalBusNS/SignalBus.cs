@@ -80,14 +80,6 @@ namespace SignalBusNS
                 listeners[signal] = list;
             }
 
-            // The very same delegate (same method on the same object) is added once only: the boss
-            // entities' Start subscribes OnEnemyDefeat again after the base Start did, and a
-            // second copy would run the death timers and orb spawns twice.
-            if (list.Exists(l => l.handler.Equals(handler)))
-            {
-                return this;
-            }
-
             list.Add(new Listener { handler = handler, call = call });
             return this;
         }

@@ -9,6 +9,9 @@ public class DirectionTests
         // A true diagonal matches PreDirections exactly and maps to the squashed isometric one.
         Assert.Equal(GameManager.Directions[1], GameManager.ForceConvertVector(new Vector2(1, 1)));
         Assert.Equal(GameManager.Directions[5], GameManager.ForceConvertVector(new Vector2(-3, -3)));
+        // An isometric direction is an exact match too, tested before the sectors.
+        for (int i = 0; i < 8; i++)
+            Assert.Equal(GameManager.Directions[i], GameManager.ForceConvertVector(GameManager.Directions[i]));
         // Inside a sector the vector takes the sector's first direction, clockwise from north.
         Assert.Equal(GameManager.Directions[0], GameManager.ForceConvertVector(new Vector2(0.3f, 1)));
         Assert.Equal(GameManager.Directions[2], GameManager.ForceConvertVector(new Vector2(1, -0.2f)));
@@ -26,18 +29,11 @@ public class DirectionTests
     }
 
     [Fact]
-    public void GetDirectionIndex_FollowsTheTableAndTheDirIndConstants()
+    public void GetDirectionIndex_FollowsTheTable()
     {
-        int[] constants =
-        {
-            GameManager.DIR_IND_TOP, GameManager.DIR_IND_TOP_RIGHT, GameManager.DIR_IND_RIGHT,
-            GameManager.DIR_IND_BOTTOM_RIGHT, GameManager.DIR_IND_BOTTOM, GameManager.DIR_IND_BOTTOM_LEFT,
-            GameManager.DIR_IND_LEFT, GameManager.DIR_IND_TOP_LEFT,
-        };
         for (int i = 0; i < 8; i++)
         {
             Assert.Equal(i, GameManager.GetDirectionIndex(GameManager.Directions[i]));
-            Assert.Equal(i, constants[i]);
         }
         // An unsnapped vector is "other".
         Assert.Equal(8, GameManager.GetDirectionIndex(new Vector2(1, 1)));

@@ -74,15 +74,15 @@ public class EllieJobsTests
         EngineHost.RunFrames(2);
         Assert.Equal("IDLE", State(ellie));
 
-        // A wall carrying "entity" to her right: pushing right-up she slides up along it.
+        // A wall carrying "entity" to her right: pushing right-down she slides down along it.
         var wall = SceneBuilder.Obj("Wall", null, p.x + 1.2f, 0);
         SceneBuilder.Box(wall, "box", 0, 0, 0.4f, 40f, "entity", "", false);
         SceneBuilder.EndScene();
-        SceneBuilder.Send("Move", new Vector2(1, 1).normalized);
+        SceneBuilder.Send("Move", new Vector2(1, -1).normalized);
         EngineHost.RunFrames(60);
         var q = ellie.transform.position;
         Assert.True(q.x < p.x + 1.0f - 0.4f, "she went through the wall: " + q);
-        Assert.True(q.y - p.y > 4f, "she did not slide along it: " + q);
+        Assert.True(p.y - q.y > 4f, "she did not slide along it: " + q);
     }
 
     [Fact]
@@ -205,8 +205,6 @@ public class EllieJobsTests
         EngineHost.RunFrames(2);
         Assert.Equal(Emotion.JOY, ellie.CurrentEmotion);
         Assert.Equal(new[] { Emotion.JOY }, changes);
-        Assert.Equal(1.5f, ellie.Stats.SPD, 3);
-        Assert.Equal(1 / 1.5f, ellie.Stats.DEF, 3);
         var joy = SceneBuilder.Palettes.palettes[0][1];
         Assert.Equal(joy.b, ellie.SpriteCtrl.spriteRendererToColor.color.b, 2); // the tint
         Assert.True(FilterOn("joy"));

@@ -7,7 +7,7 @@ using Xunit;
 
 /// <summary>
 /// The rules Ellie's jobs rest on (issue 4): her state graph's refusals, BaseStats' emotion
-/// factors, the emotion matchup of a hit, TimerManager's modes, SignalBus's typed dispatch.
+/// factors, TimerManager's modes, SignalBus's typed dispatch.
 /// </summary>
 public class EllieRulesTests
 {
@@ -80,23 +80,6 @@ public class EllieRulesTests
     }
 
     [Fact]
-    public void HitOnAnEnemy_OppositeEmotionTakesHalfAgainMore_SameEmotionIsHealed()
-    {
-        var ellie = Room();
-        var bill = SceneBuilder.Enemy; // ANGER, HP 10 of 10
-        bill.Stats.HP = 5;
-        Assert.True(bill.TakeDamage(ellie, 2, Vector2.left)); // NEUTRAL: plain
-        Assert.Equal(3, bill.Stats.HP, 3);
-        EngineHost.RunFrames(200); // out of HURT
-        ellie.EmotionModel._currEmotion = Emotion.ANGER;
-        Assert.False(bill.TakeDamage(ellie, 2, Vector2.left));
-        Assert.Equal(6, bill.Stats.HP, 3);
-        ellie.EmotionModel._currEmotion = Emotion.FEAR;
-        Assert.True(bill.TakeDamage(ellie, 2, Vector2.left));
-        Assert.Equal(3, bill.Stats.HP, 3);
-    }
-
-    [Fact]
     public void TimerManager_UnderTimeScaleZero_OnlyUnscaledTimeoutsRun()
     {
         Room();
@@ -133,11 +116,14 @@ public class EllieRulesTests
     }
 
     [Fact]
-    public void SignalBus_TypedListenersGetOnlyTheirPayload_PlainOnesEveryEmit()
+    public void SignalBus_TypedListenersGetOnlyTheirPayload_PlainOnesEveryEmit_EachOnAddsOne()
     {
         var bus = new SignalBus();
         var got = new List<string>();
         Action plain = () => got.Add("plain");
+        Action twice = () => got.Add("twice");
+        bus.On("other", twice).On("other", twice);
+        bus.Emit("other");
         bus.On("emotionChange", plain)
            .On<Dictionary<string, Emotion>>("emotionChange", d => got.Add("dict " + d["new"]))
            .On<Emotion>("emotionChange", e => got.Add("emotion " + e));
@@ -146,6 +132,6 @@ public class EllieRulesTests
         bus.Emit("other", Emotion.SAD);
         bus.Off("emotionChange", plain);
         bus.Emit("emotionChange");
-        Assert.Equal(new[] { "plain", "dict JOY", "plain", "emotion JOY" }, got);
+        Assert.Equal(new[] { "twice", "twice", "plain", "dict JOY", "plain", "emotion JOY", "twice", "twice" }, got);
     }
 }

@@ -204,7 +204,7 @@ public class EnemyJobsTests
     }
 
     [Fact]
-    public void Angel_WindsUpThenARayAimedAtEllieHurtsHer_HerDeathSetsIsBossDead()
+    public void Angel_WindsUpThenARayAimedAtEllieHurtsHer_KilledMidAttackItsDeathSetsIsBossDead()
     {
         AngelBossEntity angel = null;
         BossLevelManager level = null;
@@ -222,6 +222,7 @@ public class EnemyJobsTests
         Assert.True(RunUntil(() => Ellie.Stats.HP < 100, 2f));
         Assert.Equal(0.334f, Ellie.EmotionModel.GetEmotionFill(Emotion.FEAR), 3);
 
+        Assert.True(RunUntil(() => State(angel) == "ATTACK", 3f)); // the blow lands mid-attack
         angel.Hurt(100);
         Assert.True(RunUntil(() => level.isBossDead, 2f));
         Assert.False(angel.gameObject.activeSelf);
@@ -288,10 +289,10 @@ public class EnemyJobsTests
             go.AddComponent<BoxCollider2D>().size = new Vector2(4, 2);
             spawner = go.AddComponent<Spawner>();
             spawner.favouredEmotion = Emotion.SAD;
-            // The favoured SAD entry gains 10: weight 10 of 11, and the roll (0..10) never passes it.
+            // The favoured SAD entry gains 10; the JOY entry of weight 0 is never picked.
             spawner.SpawnableEntities = new List<SpawnableEntity> {
                 new SpawnableEntity { emotion = Emotion.SAD, weight = 0, prefab = brainy.gameObject },
-                new SpawnableEntity { emotion = Emotion.JOY, weight = 1, prefab = bill.gameObject } };
+                new SpawnableEntity { emotion = Emotion.JOY, weight = 0, prefab = bill.gameObject } };
         });
         var spawned = spawner.GetComponentInChildren<BaseEnemyEntity>();
         Assert.IsType<BrainyEnemyEntity>(spawned);

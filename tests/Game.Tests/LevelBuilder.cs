@@ -172,7 +172,9 @@ static class LevelBuilder
     {
         var level = SceneBuilder.Obj("GracieLevelManager").AddComponent<GracieLevelManager>();
         level.player = Ellie.gameObject;
-        level.Enemy = Boss<EyeballEnemyEntity>("Eyeball", 30, 0, typeof(EyeballMoveCtrl), typeof(EyeballActionCtrl), typeof(EnemySpriteCtrl)).gameObject;
+        var eyeball = WorldBuilder.BuildEyeball(new Vector3(30, 0, 0), Emotion.ANGER);
+        eyeball.gameObject.AddComponent<DialogueTrigger>().dialogue = new Dialogue("Eyeball", new[] { "No..." });
+        level.Enemy = eyeball.gameObject;
         level.door = SceneBuilder.BuildDoor(new Vector3(0, 8, 0)).gameObject;
         level.Teddies = SceneBuilder.Obj("Teddies");
         level.Gracie = SceneBuilder.Obj("Gracie");

@@ -15,18 +15,24 @@ using static LevelBuilder;
 public class LevelJobsTests
 {
     [Fact]
-    public void Door_E_FillsTheLoadingBarAndLoadsTheNextScene()
+    public void Door_E_FillsTheLoadingBarAndLoadsTheNextSceneOnce()
     {
         EngineHost.Reset();
         SceneBuilder.Start();
+        int built = 0;
+        UnityEngine.SceneManagement.SceneManager.Register("DrOffice", () => built++);
         var bar = SceneBuilder.Loader.toShow.GetComponentInChildren<Slider>(true);
         PressE(0, 4.4f);
         Assert.True(SceneBuilder.Door.animator.GetCurrentAnimatorStateInfo(0).IsName("doorOpen"));
+        Key(KeyCode.E); // a second press within the door's 1 s wait
         Seconds(1.1f);
         Assert.True(SceneBuilder.Loader.toShow.activeSelf);
         var values = new List<float>();
         Until(() => { values.Add(bar.value); return Scene == "DrOffice"; });
         Assert.True(values.Last() >= 0.9f && values.Distinct().Count() > 5); // filled in steps
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        Until(() => clock.Elapsed.TotalSeconds > 3);
+        Assert.Equal(1, built);
     }
 
     [Fact]
@@ -347,10 +353,13 @@ public class LevelJobsTests
     }
 
     [Fact]
-    public void Pause_Escape_StopsTimeAndShowsTheScreen_ViewsSwitch_ContinueResumes()
+    public void Pause_InTheRoomADoorLedTo_Escape_StopsTimeAndEllie_ShowsTheScreen_ViewsSwitch_ContinueResumes()
     {
-        EngineHost.Reset();
-        SceneBuilder.Start();
+        Start("Tutorial", () => { SceneBuilder.BuildDoor(new Vector3(0, 5, 0)); SceneBuilder.BuildPause(); },
+            ("DrOffice", Room(() => SceneBuilder.BuildPause())));
+        PressE(0, 4.4f);
+        Until(() => Scene == "DrOffice");
+        EngineHost.RunFrames(2);
         var pause = Object.FindObjectOfType<PauseLogic>();
         Key(KeyCode.Escape);
         Assert.Equal(0f, Time.timeScale);
@@ -358,8 +367,12 @@ public class LevelJobsTests
         var handler = Object.FindObjectOfType<PauseHandlerScript>();
         Assert.True(handler.buttons.activeSelf);
         SceneBuilder.Send("Move", new Vector2(1, 0));
+        SceneBuilder.Send("Attack", 1f);
         EngineHost.RunFrames(10);
         Assert.Equal(0f, SceneBuilder.Ellie.transform.position.x);
+        Assert.Equal("IDLE", SceneBuilder.Ellie.actionState.CurrentState.name);
+        SceneBuilder.Send("Move", Vector2.zero);
+        SceneBuilder.Send("Attack", 0f);
         handler.OpenSettings();
         Assert.True(handler.settingsView.activeSelf && !handler.buttons.activeSelf);
         handler.OpenCheats();

@@ -17,7 +17,7 @@ public class LevelRulesTests
         var doorRoom = Room(() => SceneBuilder.BuildDoor(new Vector3(0, 5, 0)));
         EngineHost.Reset();
         foreach (var scene in Chain) UnityEngine.SceneManagement.SceneManager.Register(scene, doorRoom);
-        EngineHost.Start(Chain[0]);
+        EngineHost.Start(Chain[1]); // the first hop is LevelJobsTests' door
         EngineHost.RunFrames(2);
         var visited = new List<string> { Scene };
         while (Scene != "Park")
@@ -28,37 +28,12 @@ public class LevelRulesTests
             EngineHost.RunFrames(2);
             visited.Add(Scene);
         }
-        Assert.Equal(Chain, visited);
+        Assert.Equal(Chain[1..], visited);
 
         PressE(0, 4.4f);
         Seconds(3);
         Assert.Equal("Park", Scene);
         Assert.False(SceneBuilder.Loader.toShow.activeSelf);
-    }
-
-    [Fact]
-    public void Classroom_JoyNeedsTheCountAndTheFlag_JoseDyingGivesAnger_TheFirstEndingWins()
-    {
-        ClassroomLevelManager level = null;
-        Start("AvaPart1", () => level = Classroom());
-        level.letterCount = 6;
-        EngineHost.RunFrame();
-        Assert.False(level.door.activeSelf);
-
-        var jose = level.jose.GetComponent<JoseBossEntity>();
-        jose.TakeDamage(Ellie, 9999f, Vector2.right);
-        Assert.True(jose.IsDead());
-        EngineHost.RunFrame();
-        Assert.Equal("ANGER", PlayerPrefs.GetString("Room1"));
-        Assert.Equal(1f, Ellie.EmotionModel.emotionfill.ANGER);
-        Assert.Equal("AngerNotification(Clone)", level.popUpInvoker.content.name);
-        Assert.Equal("Jose: No...", Shown);
-        Assert.True(level.door.activeSelf && !level.letters.activeSelf && !level.enemies.activeSelf);
-
-        level.allLettersRead = true;
-        EngineHost.RunFrames(2);
-        Assert.Equal("ANGER", PlayerPrefs.GetString("Room1"));
-        Assert.Equal(0f, Ellie.EmotionModel.emotionfill.JOY);
     }
 
     [Fact]

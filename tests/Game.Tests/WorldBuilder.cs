@@ -6,7 +6,7 @@ using static SceneBuilder;
 
 /// <summary>
 /// Builds, with SceneBuilder's pieces, what the Tutorial room lacks: a scene of its own holding the
-/// GameManager, the VFX manager and Ellie, plus what the test adds (bosses, projectiles, props...).
+/// GameManager, the dialogue box, the VFX manager and Ellie, plus what the test adds (bosses, projectiles, props...).
 /// </summary>
 public static class WorldBuilder
 {
@@ -25,6 +25,7 @@ public static class WorldBuilder
         {
             BeginScene();
             BuildGameManager();
+            BuildDialogueBox();
             VFX = BuildVFX();
             Ellie = BuildEllie(ellieAt);
             build();
