@@ -82,9 +82,7 @@ namespace UnityEngine
             else { S = 0f; H = 0f; }
         }
 
-        public static Color HSVToRGB(float H, float S, float V) => HSVToRGB(H, S, V, true);
-
-        public static Color HSVToRGB(float H, float S, float V, bool hdr)
+        public static Color HSVToRGB(float H, float S, float V)
         {
             Color c = white;
             if (S == 0f) { c.r = V; c.g = V; c.b = V; return c; }
@@ -102,7 +100,6 @@ namespace UnityEngine
                 case 4: c.r = u; c.g = p; c.b = V; break;
                 case 5: case -1: c.r = V; c.g = p; c.b = q; break;
             }
-            if (!hdr) { c.r = Mathf.Clamp01(c.r); c.g = Mathf.Clamp01(c.g); c.b = Mathf.Clamp01(c.b); }
             return c;
         }
 

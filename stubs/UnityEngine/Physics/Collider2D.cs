@@ -69,7 +69,6 @@ namespace UnityEngine
     public abstract class Collider2D : Behaviour
     {
         public bool isTrigger { get; set; }
-        public Vector2 offset { get; set; }
 
         /// <summary>The shape in world space, from the transform's position, z rotation and lossy scale.</summary>
         internal abstract Shape WorldShape();
@@ -89,7 +88,7 @@ namespace UnityEngine
 
         internal Shape BoxShape(Vector2 size) =>
             Shape.Box(new[] { -1f, 1f }.SelectMany(sx => new[] { -1f, 1f }.Select(sy =>
-                ToWorld(new Vector2(offset.x + sx * size.x / 2f, offset.y + sy * size.y / 2f)))));
+                ToWorld(new Vector2(sx * size.x / 2f, sy * size.y / 2f)))));
 
         internal bool Live => this != null && isActiveAndEnabled;
 
@@ -154,11 +153,7 @@ namespace UnityEngine
                 float enter = Math.Max(inX, inY), exit = Math.Min(outX, outY);
                 if (enter >= exit || exit <= 0f || enter > distance) continue;
                 float t = Math.Max(enter, 0f);
-                Vector2 normal = enter <= 0f ? new Vector2(-dx, -dy)
-                    : inX >= inY ? new Vector2(-Math.Sign(dx), 0f) : new Vector2(0f, -Math.Sign(dy));
-                float mx = (a.x0 + a.x1) / 2f + dx * t, my = (a.y0 + a.y1) / 2f + dy * t;
-                var point = new Vector2(Math.Clamp(mx, b.x0, b.x1), Math.Clamp(my, b.y0, b.y1));
-                hits.Add(new RaycastHit2D(c, point, normal, t));
+                hits.Add(new RaycastHit2D(c, t));
             }
             results.AddRange(hits.OrderBy(h => h.distance));
             return results.Count;
@@ -186,19 +181,12 @@ namespace UnityEngine
         internal override Shape WorldShape() => BoxShape(size);
     }
 
-    /// <summary>Its bounding box stands for the capsule.</summary>
-    public sealed class CapsuleCollider2D : Collider2D
-    {
-        public Vector2 size { get; set; } = new Vector2(0.5f, 1f);
-        internal override Shape WorldShape() => BoxShape(size);
-    }
-
     public sealed class CircleCollider2D : Collider2D
     {
         public float radius { get; set; } = 0.5f;
         internal override Shape WorldShape()
         {
-            Vector2 c = ToWorld(offset);
+            Vector2 c = ToWorld(Vector2.zero);
             Vector3 s = transform.lossyScale;
             return Shape.Circle(c.x, c.y, radius * Math.Max(Math.Abs(s.x), Math.Abs(s.y)));
         }
@@ -213,8 +201,8 @@ namespace UnityEngine
 
         internal override Shape WorldShape()
         {
-            Vector2[] world = points.Select(p => ToWorld(new Vector2(p.x + offset.x, p.y + offset.y))).ToArray();
-            if (world.Length == 0) world = new[] { ToWorld(offset) };
+            Vector2[] world = points.Select(ToWorld).ToArray();
+            if (world.Length == 0) world = new[] { ToWorld(Vector2.zero) };
             Shape s = Shape.Box(world);
             s.poly = world.Length >= 3 ? world : null;
             return s;

@@ -6,26 +6,19 @@ namespace UnityEngine
     public struct ContactFilter2D
     {
         public bool useTriggers;
-        public bool useLayerMask;
-        public LayerMask layerMask;
 
-        internal bool Accepts(Collider2D c) =>
-            (useTriggers || !c.isTrigger) && (!useLayerMask || ((1 << c.gameObject.layer) & layerMask) != 0);
+        internal bool Accepts(Collider2D c) => useTriggers || !c.isTrigger;
     }
 
     public struct RaycastHit2D
     {
-        internal RaycastHit2D(Collider2D collider, Vector2 point, Vector2 normal, float distance)
+        internal RaycastHit2D(Collider2D collider, float distance)
         {
             this.collider = collider;
-            this.point = point;
-            this.normal = normal;
             this.distance = distance;
         }
 
         public Collider2D collider { get; }
-        public Vector2 point { get; }
-        public Vector2 normal { get; }
         /// <summary>How far the cast shape travelled before touching (0 when it started overlapping).</summary>
         public float distance { get; }
     }
