@@ -100,7 +100,11 @@ public class AngelBossEntity : BaseBossEntity
             State.IDLE, State.DEAD
         }.Select(st => st.ToString()).ToArray());
 
-        actionState.ConnectStates(new[] { State.MOVE, State.ATTACK, State.POSTATTACK }.Select(st => st.ToString()).ToArray(), State.DEAD.ToString());
+        // A killing blow may land while the boss moves or attacks.
+        actionState.ConnectStates(new[]
+        {
+            State.MOVE, State.ATTACK, State.POSTATTACK
+        }.Select(st => st.ToString()).ToArray(), State.DEAD.ToString());
 
         actionState.ConnectStates(State.MOVE.ToString(), new[]
         {
