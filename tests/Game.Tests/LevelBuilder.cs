@@ -139,20 +139,12 @@ static class LevelBuilder
         return go;
     }
 
-    /// <summary>A boss with its own controllers (move, action, sprite) and the dialogue of its death.</summary>
-    public static T Boss<T>(string name, float x, float y, params Type[] ctrls) where T : BaseEnemyEntity
-    {
-        var boss = SceneBuilder.BuildEnemy<T>(name, new Vector3(x, y, 0), Emotion.ANGER, null, ctrls[0], ctrls[1], ctrls[2]);
-        boss.gameObject.AddComponent<DialogueTrigger>().dialogue = new Dialogue(name, new[] { "No..." });
-        return boss;
-    }
-
     /// <summary>Room 1 (AvaPart1): Jose, the letters and enemies, the hidden door, the pop-up, the music.</summary>
     public static ClassroomLevelManager Classroom()
     {
         var level = SceneBuilder.Obj("ClassroomLevelManager").AddComponent<ClassroomLevelManager>();
         level.player = Ellie.gameObject;
-        level.jose = Boss<JoseBossEntity>("Jose", -30, 0, typeof(JoseMoveCtrl), typeof(JoseActionCtrl), typeof(JoseSpriteCtrl)).gameObject;
+        level.jose = WorldBuilder.BuildJose(new Vector3(-30, 0, 0)).gameObject;
         level.door = SceneBuilder.BuildDoor(new Vector3(0, 8, 0)).gameObject;
         level.letters = SceneBuilder.Obj("Letters");
         level.enemies = SceneBuilder.Obj("Enemies");
