@@ -618,8 +618,8 @@ public abstract class BaseEnemyEntity : LiveEntity
         return true;
     }
     /// <summary>
-    /// Returns true only when the guard box touched an attacker hitbox but TakeBlock failed. A
-    /// blocked hit returns false, so TakeDamage does not count it as guarded.
+    /// Returns true when the guard box touched an attacker hitbox and TakeBlock took the hit, or
+    /// the hitbox was blocked recently, so TakeDamage counts it as guarded.
     /// </summary>
     public override bool TryGuard(IAttacker attacker, float amt, Vector2 dir)
     {
@@ -638,7 +638,7 @@ public abstract class BaseEnemyEntity : LiveEntity
                 // s, so one swing cannot drain the block more than once.
                 if (blockedCache.Contains(coll))
                 {
-                    return false;
+                    return true;
                 }
                 if (blockHitboxes.Contains(coll))
                 {
@@ -654,7 +654,7 @@ public abstract class BaseEnemyEntity : LiveEntity
                         }, blockTime * 1.5f, TimeProcessMode.IDLE);
                     }
                     DoGuard();
-                    return !blocked;
+                    return blocked;
                 }
             }
         }
@@ -665,7 +665,7 @@ public abstract class BaseEnemyEntity : LiveEntity
             {
                 if (blockHitboxes.Contains(coll))
                 {
-                    return false;
+                    return true;
                 }
             }
         }

@@ -300,10 +300,12 @@ public abstract class BaseSpriteCtrl : MonoBehaviour
     {
         int index = GetDirectionIndex();
 
-        // Plays again only when the direction index actually changes.
+        // Plays the current clip again, in the new direction, only when the direction index
+        // actually changes. animIndex points past the clip that is playing.
         if (currDir != index)
         {
             currDir = index;
+            animIndex = Mathf.Max(animIndex - 1, 0);
             PlayNextAnimation();
         }
     }

@@ -142,8 +142,8 @@ public class BlastExplosion : MonoBehaviour, IAttacker, ILiving
 
     public virtual bool TryAttack(IDamageable target, float dmg, Vector2 dir)
     {
-        // TryAttack checks only the target's main HurtBox, even when a different hurt box matched.
-        if (!HitBox.IsTouching(target.HurtBox))
+        // Any of the target's hurt boxes counts, not only its main one.
+        if (!System.Array.Exists(target.HurtBoxes, HitBox.IsTouching))
             return false;
         bool success = target.TakeDamage(this, dmg, dir);
         if (success)

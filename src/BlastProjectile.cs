@@ -286,7 +286,7 @@ public class BlastProjectile : Projectile
 
     public override bool IsDead()
     {
-        return gameObject.activeSelf;
+        return isDead;
     }
 
     public override void Move(Vector2 motionDir)

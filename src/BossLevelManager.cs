@@ -90,24 +90,24 @@ public class BossLevelManager : LevelManager
             // last stage.
             var percentage = boss.GetComponent<AngelBossEntity>().Stats.HP / 50f;
     
-            // These branches run every frame while in range, so IncreaseAttack adds 5 ATK per
-            // frame, not once per stage.
+            // These branches run every frame while in range; IncreaseAttack adds 5 ATK only on the
+            // frame that a stage's group first shows.
             if (percentage <= 0.25)
             {
+                if (!eyeballEnemies.activeSelf) IncreaseAttack();
                 SpawnEnemies("eyeball");
-                IncreaseAttack();
                 spawnOrbs("health");
             }
             else if (percentage <= 0.5)
             {
+                if (!billEnemies.activeSelf) IncreaseAttack();
                 SpawnEnemies("bill");
-                IncreaseAttack();
                 spawnOrbs("emotion");
             }
             else if (percentage <= 0.75)
             {
+                if (!brainEnemies.activeSelf) IncreaseAttack();
                 SpawnEnemies("brain");
-                IncreaseAttack();
                 spawnOrbs("stamina");
             }
         }

@@ -90,7 +90,7 @@ public class DisappearOnHit : MonoBehaviour, EntitiesNS.IDamageable, EntitiesNS.
 
     public bool IsDead()
     {
-        return this.isActiveAndEnabled;
+        return !this.isActiveAndEnabled;
     }
 
     public bool TakeDamage(IAttacker attacker, float amt, Vector2 dir)

@@ -330,7 +330,7 @@ public class EllieActionCtrl : BaseActionCtrl
 
         if (blockHitBox)
         {
-            blockHitBox = null;
+            blockHitBox.gameObject.SetActive(false);
         }
 
         actionState.SwitchToState("IDLE");
@@ -389,8 +389,8 @@ public class EllieActionCtrl : BaseActionCtrl
             else
             {
                 // Without enough stamina the block still counts, but half of dmg/DEF gets through,
-                // e.g. 20 dmg with DEF 2 deals 5.
-                Ellie.Hurt(dmg / (2 * stats.DEF));
+                // e.g. 20 dmg with DEF 2 deals 5, and with DEF 0 it deals 10.
+                Ellie.Hurt(stats.DEF != 0 ? dmg / (2 * stats.DEF) : dmg / 2);
             }
             blockAudio = AudioManager.Instance.Play(blockClip, transform);
             return true;
@@ -411,7 +411,7 @@ public class EllieActionCtrl : BaseActionCtrl
 
         if (!actionState.CanSwitchTo("BREATHE") && !actionState.isCurrentState("BREATHE"))
         {
-            GameObject.Destroy(blockAudio);
+            GameObject.Destroy(breatheAudio);
             UnBreathe();
         }
         if (!actionState.isCurrentState("BREATHE"))

@@ -489,15 +489,15 @@ public class EllieEntity : EntitiesNS.CharacterEntity
       {
          return;
       }
-      // Under SAD both SP and HP refill at a rate scaled by DEF*2; with SP_REGEN 5 and DEF 1.5
-      // that is 15 SP per second. Other emotions use the base SP rate, and HP only regenerates
-      // under SAD.
+      // Under JOY and SAD SP refills at a rate scaled by DEF*2; with SP_REGEN 5 and DEF 1.5 that
+      // is 15 SP per second. Other emotions use the base SP rate, and HP only regenerates under
+      // SAD, at the same scaled rate.
       switch (CurrentEmotion)
       {
          case EmotionNS.Emotion.JOY:
             if (stats.SP < stats.maxSP)
             {
-               stats.SP -= stats.SP_REGEN * stats.DEF*2 * deltaTime;
+               stats.SP += stats.SP_REGEN * stats.DEF*2 * deltaTime;
             }
          break;
          case EmotionNS.Emotion.SAD:

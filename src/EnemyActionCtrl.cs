@@ -118,7 +118,7 @@ public class EnemyActionCtrl : BaseActionCtrl {
 	public virtual void Block() {
 		if (!Enemy) { return; }
 		StateMachine actionState = Enemy.actionState;
-		if (!actionState.CanSwitchTo("BLOCK") || !actionState.isCurrentState("BLOCK")) { return; }
+		if (!actionState.CanSwitchTo("BLOCK") || actionState.isCurrentState("BLOCK")) { return; }
 
 		actionState.SwitchToState("BLOCK");
 
@@ -129,16 +129,16 @@ public class EnemyActionCtrl : BaseActionCtrl {
 			case GameManager.DIR_IND_TOP_RIGHT:
 			case GameManager.DIR_IND_RIGHT:
 			case GameManager.DIR_IND_TOP_LEFT:
-				attackHitBox = Enemy.HitBoxes[1];
+				blockHitBox = hitBoxes[1];
 				break;
 			case GameManager.DIR_IND_BOTTOM:
 			case GameManager.DIR_IND_BOTTOM_RIGHT:
 			case GameManager.DIR_IND_BOTTOM_LEFT:
 			case GameManager.DIR_IND_LEFT:
-				attackHitBox = Enemy.HitBoxes[0];
+				blockHitBox = hitBoxes[0];
 				break;
 			default:
-				attackHitBox = null;
+				blockHitBox = null;
 				break;
 		}
 
@@ -153,7 +153,7 @@ public class EnemyActionCtrl : BaseActionCtrl {
 		StateMachine actionState = Enemy.actionState;
 		if (!actionState.isCurrentState("BLOCK")) { return; }
 
-		if (blockHitBox) { blockHitBox = null; }
+		if (blockHitBox) { blockHitBox.gameObject.SetActive(false); }
 		actionState.SwitchToState("IDLE");
 	}
 
@@ -173,8 +173,8 @@ public class EnemyActionCtrl : BaseActionCtrl {
 				stats.SP -= useSP; // "parry"
 			} else {
 				// Without enough SP for a parry, the hit is still reduced: 20 damage at DEF 2
-				// deals 5.
-				Enemy.Hurt(dmg / (2 * stats.DEF));
+				// deals 5, and at DEF 0 it deals 10.
+				Enemy.Hurt(stats.DEF != 0 ? dmg / (2 * stats.DEF) : dmg / 2);
 			}
 			return true;
 		}

@@ -67,7 +67,7 @@ public class VFXManager : MonoBehaviour
         target.transform.SetParent(vfxContainer.transform);
         target.SetActive(true);
         target.transform.position = position;
-        target.transform.Rotate(new Vector3(0, 0, rotation));
+        target.transform.eulerAngles = new Vector3(0, 0, rotation);
 
         target.transform.localScale = originScale;
     }
@@ -98,7 +98,7 @@ public class VFXManager : MonoBehaviour
         target.transform.SetParent(vfxContainer.transform);
         target.SetActive(true);
         target.transform.position = position;
-        target.transform.Rotate(new Vector3(0, 0, rotation));
+        target.transform.eulerAngles = new Vector3(0, 0, rotation);
 
         target.transform.localScale = originScale;
 

@@ -127,7 +127,7 @@ namespace EmotionNS
             if (newAmount <= 0)
             {
                 newAmount = 0;
-                CurrentEmotion = Emotion.NEUTRAL;
+                _currEmotion = Emotion.NEUTRAL;
             }
             amount = newAmount;
             if (oldEmotion != CurrentEmotion)
@@ -162,7 +162,6 @@ namespace EmotionNS
         public void SwitchEmotion(Emotion emotion)
         {
             Emotion oldEmotion = CurrentEmotion;
-            CurrentEmotion = emotion;
             float amt = 0;
             switch (emotion)
             {
@@ -189,6 +188,8 @@ namespace EmotionNS
                     emotionfill.FEAR--;
                     break;
             }
+            // Set only once the gauge has passed; the change signals follow below.
+            _currEmotion = emotion;
             // Picking the current emotion again stacks: amount 0.4 plus a full gauge gives 1.4.
             if (oldEmotion == CurrentEmotion) amount += amt;
             else

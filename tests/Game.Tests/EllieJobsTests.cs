@@ -135,6 +135,8 @@ public class EllieJobsTests
     public void Block_HeldTakesTheEnemyHitOnSP_ThenReleaseGoesIdle()
     {
         var ellie = Room();
+        var action = (EllieActionCtrl)ellie.ActionCtrl;
+        var guard = action.blockHitBox.gameObject;
         SceneBuilder.Send("Block", 1f);
         EngineHost.RunFrames(2);
         Assert.Equal("BLOCK", State(ellie));
@@ -146,6 +148,16 @@ public class EllieJobsTests
         SceneBuilder.Send("Block", 0f);
         EngineHost.RunFrames(2);
         Assert.Equal("IDLE", State(ellie));
+        Assert.False(guard.activeSelf); // put away, and out again at the next block
+        SceneBuilder.Send("Block", 1f);
+        EngineHost.RunFrames(2);
+        Assert.True(guard.activeSelf);
+
+        // Out of SP at DEF 0, half the hit gets through.
+        ellie.Stats.SP = 0;
+        ellie.Stats.DEF = 0;
+        action.TakeBlock(20);
+        Assert.Equal(90, ellie.Stats.HP, 3);
     }
 
     [Fact]
@@ -198,6 +210,8 @@ public class EllieJobsTests
         Tap("EmotionAnger"); // empty gauge
         EngineHost.RunFrames(2);
         Assert.Equal(Emotion.NEUTRAL, ellie.CurrentEmotion);
+        ellie.ChangeEmotion(Emotion.ANGER); // the model refuses it too
+        Assert.Equal(Emotion.NEUTRAL, ellie.CurrentEmotion);
         Assert.Empty(changes);
 
         PlayerPrefs.SetString("Room1", "JOY");
@@ -221,6 +235,12 @@ public class EllieJobsTests
         Assert.InRange(ellie.Stats.SP, 51.9f, 52.1f); // SP_REGEN 2 a second
         Assert.Equal(Emotion.NEUTRAL, ellie.CurrentEmotion); // EMO_RATE 0.05 a second
         Assert.Equal(0, ellie.EmotionModel.amount);
+
+        ellie.Stats.SP = 50; // JOY refills it too
+        ellie.EmotionModel._currEmotion = Emotion.JOY;
+        ellie.EmotionModel.amount = 1;
+        EngineHost.RunFrames(30);
+        Assert.True(ellie.Stats.SP > 50, "SP " + ellie.Stats.SP);
 
         // The "emotionsInfinite" pref stops the decay.
         PlayerPrefs.SetString("emotionsInfinite", "yes");
@@ -311,6 +331,9 @@ public class EllieJobsTests
         Tap("Attack");
         EngineHost.RunFrames(2);
         Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("Ellie-ATTACK-T"));
+        ellie.FacingDirection = Vector2.right; // turned mid-swing: the same clip, facing the new way
+        EngineHost.RunFrames(2);
+        Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("Ellie-ATTACK-R"));
     }
 
     [Fact]
@@ -346,15 +369,16 @@ public class EllieJobsTests
     {
         Room();
         var vfx = SceneBuilder.VFX;
-        vfx.SpawnVFX("slash", new Vector3(2, 1, 0), 0, Color.red);
+        vfx.SpawnVFX("slash", new Vector3(2, 1, 0), 30, Color.red);
         var first = vfx.currentAssets.Single().VFXObject;
         Assert.True(first.activeInHierarchy);
         Assert.Equal(new Vector3(2, 1, 0), first.transform.position);
         Assert.Equal(Color.red, first.GetComponent<SpriteRenderer>().color);
         EngineHost.RunFrames(30); // OnFinish at the clip's end
         Assert.False(first.activeInHierarchy);
-        vfx.SpawnVFX("slash", Vector3.zero);
+        vfx.SpawnVFX("slash", Vector3.zero, 30);
         Assert.Same(first, vfx.currentAssets.Single().VFXObject);
         Assert.True(first.activeInHierarchy);
+        Assert.Equal(30, first.transform.eulerAngles.z, 3); // set, not added to the last angle
     }
 }

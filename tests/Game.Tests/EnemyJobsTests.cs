@@ -47,6 +47,43 @@ public class EnemyJobsTests
     }
 
     [Fact]
+    public void Block_TheGuardBoxFacingEllieTakesHerHit_UnBlockPutsItAway()
+    {
+        BrainyEnemyEntity brainy = null; // Bill never guards; a brainy keeps the enemies' own guard
+        GameObject low = null, high = null;
+        World(Vector3.zero, () =>
+        {
+            brainy = BuildBrainy(new Vector3(20, 0, 0), Emotion.NEUTRAL); // out of sight until it blocks
+            low = SceneBuilder.Box(brainy.gameObject, "guardbox", 0, 0, 1.6f, 1.8f, "guardbox", "hitbox").gameObject; // faces left and down
+            high = SceneBuilder.Box(brainy.gameObject, "guardbox", 0, 0, 1.6f, 1.8f, "guardbox", "hitbox").gameObject;
+            low.SetActive(false);
+            high.SetActive(false);
+        });
+        var action = (EnemyActionCtrl)brainy.ActionCtrl;
+        brainy.FacingDirection = Vector2.left;
+        action.Block();
+        Assert.Equal("BLOCK", State(brainy));
+        Assert.True(low.activeSelf && !high.activeSelf);
+        action.UnBlock();
+        Assert.Equal("IDLE", State(brainy));
+        Assert.False(low.activeSelf);
+
+        action.Block();
+        brainy.transform.position = new Vector3(1.2f, 0, 0);
+        float hp = brainy.Stats.HP;
+        SceneBuilder.Send("Attack", 1f);
+        Frames(0.5f);
+        // SP is below SP_USE: half of her hit gets through, not all of it.
+        Assert.Equal(hp - Ellie.Stats.ATK / 2, brainy.Stats.HP, 3);
+
+        brainy.actionState.SwitchToState("IDLE");
+        action.Block();
+        brainy.Stats.DEF = 0; // and half at DEF 0 too
+        action.TakeBlock(4);
+        Assert.Equal(hp - Ellie.Stats.ATK / 2 - 2, brainy.Stats.HP, 3);
+    }
+
+    [Fact]
     public void Melee_EllieInTheLookCast_HitsByAtkTimesDifficulty_ThenPostAttackAndIdle()
     {
         Room();
@@ -154,10 +191,12 @@ public class EnemyJobsTests
         eye.FacingDirection = Vector2.up;
         ((EyeballActionCtrl)eye.ActionCtrl).SpawnProjectile();
         var miss = eye.projectilePool.Select(p => p.GetComponent<BlastProjectile>()).Single(b => b.gameObject.activeSelf && !b.isDead);
+        Assert.False(miss.IsDead());
         Frames(miss.lifeTime - 0.2f);
         Assert.True(miss.gameObject.activeSelf);
         Frames(0.6f);
         Assert.False(miss.gameObject.activeSelf);
+        Assert.True(miss.IsDead());
     }
 
     [Fact]
@@ -256,10 +295,10 @@ public class EnemyJobsTests
         foreach (var (hp, groups) in new[] { (40f, 0), (37f, 2), (25f, 5), (12f, 7) })
         {
             angel.Stats.HP = hp;
-            EngineHost.RunFrame();
+            EngineHost.RunFrames(3);
             Assert.Equal(groups, On());
         }
-        Assert.True(angel.Stats.ATK > atk); // each stage raises the attack (every frame)
+        Assert.Equal(atk + 15, angel.Stats.ATK, 3); // each of the three stages raises the attack once
         Assert.False(level.JoyOrbs.activeSelf || level.FearOrbs.activeSelf);
 
         var worldEmotions = new List<Emotion>();
@@ -338,11 +377,13 @@ public class EnemyJobsTests
             prompt = SceneBuilder.Obj("prompt", crate, 0, 1);
             SceneBuilder.Set(crate.AddComponent<Destructable>(), "_canvas", prompt);
         });
+        Assert.False(book.IsDead());
         FaceWestAndAttack();
         Frames(0.3f);
         Assert.True(book.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("bookBreak"));
         Frames(1f);
         Assert.False(book.gameObject.activeSelf);
+        Assert.True(book.IsDead());
 
         Assert.False(prompt.activeSelf);
         Ellie.transform.position = new Vector3(4.6f, 0, 0);
