@@ -21,10 +21,9 @@ public class SpawnOrbs : MonoBehaviour
         // Spawn three orbs
         for (int i = 0; i < 3; i++)
         {
-            position.x = i;
-            position.y = i;
-            // Instantiate the orb prefab at the calculated position
-            Instantiate(orbPrefabs[i], position, Quaternion.identity);
+            // Instantiate the orb prefab at the calculated position, i steps up the diagonal
+            // from the given one
+            Instantiate(orbPrefabs[i], position + new Vector3(i, i, 0), Quaternion.identity);
         }
     }
 

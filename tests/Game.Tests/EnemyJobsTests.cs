@@ -315,6 +315,19 @@ public class EnemyJobsTests
     }
 
     [Fact]
+    public void SpawnOrbs_ThreeOrbsAlongTheDiagonalFromTheGivenPoint()
+    {
+        Room();
+        var spawn = new GameObject("OrbSpawner").AddComponent<SpawnOrbs>();
+        spawn.orbPrefabs = new[] { Emotion.JOY, Emotion.SAD, Emotion.FEAR }
+            .Select(e => SceneBuilder.BuildOrb("Orb" + e, Vector3.zero, e, SceneBuilder.Prefabs).gameObject).ToArray();
+        spawn.SpawnRandomOrbs(new Vector3(10, -4, 0));
+        var placed = Object.FindObjectsOfType<EmotionOrbInteractableObject>()
+            .Where(o => o.transform.position.x >= 10).Select(o => o.transform.position).OrderBy(p => p.x);
+        Assert.Equal(new[] { new Vector3(10, -4, 0), new Vector3(11, -3, 0), new Vector3(12, -2, 0) }, placed);
+    }
+
+    [Fact]
     public void Spawner_SpawnsTheWeightedPickWithItsEmotion_OutsideItsArea()
     {
         Spawner spawner = null;
