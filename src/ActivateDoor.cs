@@ -10,12 +10,12 @@ public class ActivateDoor : MonoBehaviour
     }
 
     /// <summary>
-    /// Looks the door up by the name "Door" each call; the found object overwrites the assigned
-    /// field.
+    /// Looks the door up by the name "Door" each call, inactive objects included; the found object
+    /// overwrites the assigned field.
     /// </summary>
     public void SpawnDoor()
     {
-        door = GameObject.Find("Door");
+        door = System.Array.Find(FindObjectsOfType<GameObject>(true), o => o.name == "Door");
         door.SetActive(true);
     }
 }

@@ -87,6 +87,11 @@ public class AscenderComp : MonoBehaviour
 
         // Iterates a copy of the keys because entries are reassigned and removed inside the loop.
         foreach (Collider2D possibleCollider in colliders.Keys.ToArray()) {
+            // A body destroyed while tracked is dropped at once.
+            if (!possibleCollider) {
+                colliders.Remove(possibleCollider);
+                continue;
+            }
             ColliderLayerComp lcomp = null;
             possibleCollider?.TryGetComponent<ColliderLayerComp>(out lcomp);
 

@@ -85,6 +85,11 @@ public class AscenderStairComp : MonoBehaviour
         cache.CopyTo(paths);
 
         foreach (Collider2D collider in paths) {
+            // A collider destroyed while held is dropped at once.
+            if (!collider) {
+                cache.Remove(collider);
+                continue;
+            }
             ColliderLayerComp lcomp = null;
             collider?.TryGetComponent<ColliderLayerComp>(out lcomp);
 

@@ -25,6 +25,8 @@ public class CheckpointManager : MonoBehaviour
             player.transform.position = new Vector3(x, y, z);
 
             HasDied = false;
+            // Used once: later loads start where their scene puts the player.
+            PlayerPrefs.SetString("HasDied", "false");
         }
     }
 

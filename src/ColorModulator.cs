@@ -26,8 +26,10 @@ public class ColorModulator : MonoBehaviour
             float alpha = colA.a;
             // The division also changes colA.a to 1, so the original alpha is saved first.
             // Example: a = (0.5, 0.5, 0.5, 1) at intensity 0.5 arrives with alpha 0.5, its rgb
-            // becomes 1, and times b white gives white.
-            colA /= colA.a;
+            // becomes 1, and times b white gives white. At alpha 0 there is nothing to divide by,
+            // and the rgb is kept.
+            if (colA.a > 0)
+                colA /= colA.a;
             return new Color(
                 colA[0] * colB[0],
                 colA[1] * colB[1],
@@ -257,7 +259,7 @@ public class ColorModulator : MonoBehaviour
 
     protected Color Blend(Color a, Color b, BlendAlgo algo) {
         // Intensity scales only a's alpha. Through MULTIPLY this divides a's rgb, so a lower
-        // intensity brightens the tint rather than fading it.
+        // intensity brightens the tint rather than fading it; at 0 the rgb is kept as it is.
         Color target = new Color(
             a.r,
             a.g,

@@ -32,13 +32,13 @@ public class DialogueTrigger : MonoBehaviour
 
     public void Finish()
     {
-        Wait();
-        GoToMainMenu();
+        StartCoroutine(Wait());
     } 
 
     IEnumerator Wait()
     {
         yield return new WaitForSeconds(5f);
+        GoToMainMenu();
     }
 
     public void GoToMainMenu()

@@ -23,7 +23,7 @@ public class GameManager : MonoBehaviour {
         public const string PreDashIndicateOff = "preDashIndicateOff";
         public const string EnterCutScene = "enterCutScene";
         public const string ExitCutScene = "exitCutScene";
-        public const string StartDialogue = "exitCutScene";
+        public const string StartDialogue = "startDialogue";
 
         public const string NextSentence = "nextSentence";
         public const string WorldEmotionChange = "worldEmotionChange";

@@ -16,6 +16,8 @@ public class Interactor : MonoBehaviour
     /// </summary>
     private readonly Collider2D[] _colliders = new Collider2D[10];
 
+    private IInteractables _lastInteractable;
+
     private void Update()
     {
         var interactable = default(IInteractables);
@@ -39,6 +41,14 @@ public class Interactor : MonoBehaviour
         }
         if (interactable != null)
         {
+            // Stepping straight from one item into the reach of another resets the one left, as
+            // walking away does; one already destroyed has no prompt left to hide.
+            if (_lastInteractable != interactable && _lastInteractable?.canvas)
+            {
+                _lastInteractable.Interacted = false;
+                _lastInteractable.canvas.SetActive(false);
+            }
+            _lastInteractable = interactable;
             // A used item keeps its prompt hidden until the player walks away and the flag is
             // reset below.
             if (interactable.Interacted) { return; }

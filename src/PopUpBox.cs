@@ -73,12 +73,14 @@ public class PopUpBox : MonoBehaviour
     }
     
     /// <summary>
-    /// Content shows at once, but isOpen stays false until the slide in has finished.
+    /// Content shows at once, but isOpen stays false until the slide in has finished. A slide still
+    /// running is force-completed first, so two slides never run at once.
     /// </summary>
     public virtual void OpenPopUpBox()
     {
         var rectTransform = GetComponent<RectTransform>();
         
+        timerInst?.manager?.ForceCompleteInstance(timerInst);
         timerInst = Timer.SetTimeout(
             () =>
             {

@@ -36,10 +36,12 @@ public class PopUpInvoker : MonoBehaviour
 
     /// <summary>
     /// The content is a copy parented here at scale 1; the passed object is left untouched. The
-    /// copy must carry a RectTransform.
+    /// copy must carry a RectTransform. An unfinished fade is force-completed first, so a pending
+    /// close never takes the new copy.
     /// </summary>
     public virtual void SetContent(GameObject inputContent)
     {
+        timerInst?.manager?.ForceCompleteInstance(timerInst);
 
         this.content = Instantiate(inputContent);
         this.content.transform.SetParent(transform);

@@ -54,9 +54,11 @@ public class SceneChangingManager : MonoBehaviour
             
         } while (fakeProgress < 0.9f);
         
-        // While activation is held back, progress stops at 0.9, not 1.
+        // While activation is held back, progress stops at 0.9, not 1. Each check waits a frame, so
+        // the load goes on meanwhile.
         do
         {
+            await Task.Yield();
             progress = scene.progress;
             
         } while (progress < 0.9f);

@@ -73,7 +73,7 @@ namespace Dialogue_Scripts
                 GameManager.PlayState.EnterCutScene();
             }
 
-            GameManager.SignalBus.Emit<Dialogue>("exitCutScene", dialogue);
+            GameManager.SignalBus.Emit<Dialogue>(GameManager.Signals.StartDialogue, dialogue);
         }
 
 
@@ -109,6 +109,9 @@ namespace Dialogue_Scripts
 
         public void SkipDialogue()
         {
+            // The sentences left and their pending advance go with the box.
+            sentences.Clear();
+            dialogueTimer?.manager?.ClearInstance(dialogueTimer);
             if(cutscene)
                 GameManager.PlayState.ExitCutScene();
             nameText.GetComponent<Text>().text = "";

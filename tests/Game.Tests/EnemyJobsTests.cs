@@ -451,10 +451,12 @@ public class EnemyJobsTests
     [Fact]
     public void EmotionProp_RecoloursOnWorldEmotionChange_TreesSway()
     {
-        SpriteRenderer prop = null;
+        SpriteRenderer prop = null, tinted = null;
         GameObject tree = null;
         World(new Vector3(0, 30, 0), () =>
         {
+            tinted = SceneBuilder.Obj("Tinted", null, 6, 0).AddComponent<SpriteRenderer>();
+            tinted.gameObject.AddComponent<ColorModulator>().intensity = 0; // its slider at 0
             var go = SceneBuilder.Obj("Bush", null, 3, 0);
             prop = go.AddComponent<SpriteRenderer>();
             go.AddComponent<EmotionPropObject>().lerpTime = 0.5f;
@@ -462,6 +464,7 @@ public class EnemyJobsTests
             tree.AddComponent<TreeWindAnimation>();
             tree.AddComponent<TreeLiveness>();
         });
+        Assert.Equal(Color.white, tinted.sharedMaterial.color);
         GameManager.SignalBus.Emit(GameManager.Signals.WorldEmotionChange, Emotion.SAD);
         Frames(0.25f);
         Assert.NotEqual(Color.white, prop.color); // fading

@@ -168,11 +168,18 @@ public class LevelJobsTests
             trigger.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
             trigger.wall = wall = SceneBuilder.Obj("Wall", SceneBuilder.Obj("Walls"), 9, 0);
             wall.SetActive(false);
-        });
+        }, ("DrOffice", Room(() =>
+        {
+            Ellie.name = "Player";
+            SceneBuilder.Obj("Checkpoint").AddComponent<CheckpointManager>();
+        })));
         Assert.Equal(new Vector3(4, -2, 0), Ellie.transform.position);
         Assert.False(wall.activeSelf);
         Step(8, 0);
         Assert.True(wall.activeSelf);
+        UnityEngine.SceneManagement.SceneManager.LoadScene("DrOffice"); // a later load, no death since
+        EngineHost.RunFrames(2);
+        Assert.Equal(Vector3.zero, Ellie.transform.position);
     }
 
     [Fact]
@@ -210,15 +217,28 @@ public class LevelJobsTests
         var scene = new Dialogue("Dr Copeael", new[] { "Ellie..." }) { cutscene = true };
         SceneBuilder.DialogueBox.StartDialogue(scene, "Copeael");
         Assert.True(GameManager.PlayState.isCutscene);
+        Assert.Equal("ACT", Ellie.actionState.CurrentState.name);
         SceneBuilder.Send("Enter", 1f);
         Assert.False(GameManager.PlayState.isCutscene);
-        Assert.Equal(new[] { "enter", "exit", "exit" }, signals);
+        Assert.Equal(new[] { "enter", "exit" }, signals);
+        SceneBuilder.DialogueBox.StartDialogue(new Dialogue("Dr Copeael", new[] { "Ellie...", "Sit." }) { cutscene = true }, "Copeael");
+        SceneBuilder.Send("Skip", 1f);
+        Seconds(3 * SceneBuilder.DialogueBox.dialogueWaitTime);
+        Assert.Equal(new[] { "enter", "exit", "enter", "exit" }, signals);
 
         Step(6, 0);
         Assert.Equal("Ellie: Locked.", Shown);
         Assert.True(doorTalk.isTriggered);
         PressE(-6, 0);
         Assert.Equal("Copeael: Sit down, Ellie.", Shown);
+
+        var loader = SceneBuilder.Loader;
+        doorTalk.Finish();
+        Seconds(4.9f);
+        Assert.False(loader.toShow.activeSelf);
+        Seconds(0.2f);
+        Assert.True(loader.toShow.activeSelf);
+        Until(() => !loader); // DrOffice loaded again
     }
 
     [Fact]
@@ -231,6 +251,9 @@ public class LevelJobsTests
         var prompt = SceneBuilder.HPPack.transform.Find("pickup/canvas").gameObject;
         Step(3, -3);
         Assert.True(prompt.activeSelf);
+        Step(6, -3); // straight on into the SP pack's reach
+        Assert.False(prompt.activeSelf);
+        Step(3, -3);
         Key(KeyCode.E);
         Assert.Equal(75f, ellie.Stats.HP);
         Assert.Equal("Dr Copeael: A health pack heals you.", Shown);
@@ -275,6 +298,7 @@ public class LevelJobsTests
             Item<Letter>("Letter", 6, 0, "Dear Ellie,");
             SceneBuilder.Obj("LetterCounter").AddComponent<LetterCounter>();
         });
+        door.gameObject.SetActive(false); // hidden until the last book is read
         var letters = shelf.letters.ToArray();
         var lastBook = shelf.books[1];
         Assert.False(letters[0].activeSelf);
@@ -285,6 +309,7 @@ public class LevelJobsTests
         Assert.True(letters[1].activeSelf && !lastBook.activeSelf);
         Assert.Empty(shelf.books);
         Assert.Equal(door.gameObject, lastBook.GetComponent<ActivateDoor>().door);
+        Assert.True(door.gameObject.activeSelf);
 
         var letter = Object.FindObjectOfType<Letter>();
         PressE(6, 0);
@@ -415,6 +440,13 @@ public class LevelJobsTests
         Seconds(popUp.lerpSpeed);
         Assert.True(!popUp.isOpen && popUp.content == null && !GameManager.PlayState.isCutscene);
         Assert.False(trigger); // done, it removes itself
+        popUp.OpenPopUpWithContent(notice);
+        Seconds(popUp.lerpSpeed);
+        popUp.GetComponent<PlayerInput>().Send("Advance", 1f);
+        EngineHost.RunFrames(2);
+        popUp.OpenPopUpWithContent(notice); // again while the close fade runs
+        Seconds(popUp.lerpSpeed);
+        Assert.True(popUp.isOpen && popUp.content && GameManager.PlayState.isCutscene);
     }
 
     [Fact]
@@ -443,6 +475,13 @@ public class LevelJobsTests
         Seconds(box.lerpSpeed);
         Assert.Equal(new Vector2(400, 0), box.GetComponent<RectTransform>().anchoredPosition);
         Assert.False(box.contentObjects.items[0].activeSelf);
+        box.OnMouseClick();
+        Seconds(box.lerpSpeed);
+        box.OnMouseClick();
+        EngineHost.RunFrames(2);
+        box.OnMouseClick(); // opened again during the close slide
+        Seconds(box.lerpSpeed);
+        Assert.True(box.IsOpen() && box.contentObjects.items[0].activeSelf);
 
         Step(6, 0);
         Step(6, 0.1f);
