@@ -32,9 +32,8 @@ public class Door: MonoBehaviour, IInteractables
             animator.Play("doorOpen");
         }
         openDoorSFX = GetComponent<AudioSource>();
-        // Multiplies the source's own volume, so the reduction builds up with each use.
-        openDoorSFX.volume *= PlayerPrefs.GetFloat("sfxVolume");
-        openDoorSFX.PlayOneShot(openDoorSFX.clip);
+        // Scales this one shot by the saved sfxVolume; the source's own volume stays as it is.
+        openDoorSFX.PlayOneShot(openDoorSFX.clip, PlayerPrefs.GetFloat("sfxVolume"));
         Wait(1f);
         return true;
     }

@@ -59,9 +59,9 @@ public class EmotionOrbInteractableObject : InteractableObject
 
         foreach (SpriteRenderer rn in renderersToColor)
         {
-            // Every array entry must be set; the default one-element array holds null and would
-            // throw here.
-            rn.color = color;
+            // An empty slot, as in the default one-element array, is skipped.
+            if (rn)
+                rn.color = color;
         }
         this.light.color = color;
 

@@ -134,12 +134,12 @@ public class GameManager : MonoBehaviour {
 
 
     /// <summary>
-    /// The newest GameManager wins: an earlier instance has its component destroyed and this one
-    /// persists across scene loads.
+    /// The newest GameManager wins: an earlier instance is destroyed with its GameObject and this
+    /// one persists across scene loads.
     /// </summary>
     private void Awake() {
         if (_inst != null && _inst != this) {
-            Destroy(_inst);
+            Destroy(_inst.gameObject);
         }
 
         DontDestroyOnLoad(gameObject);

@@ -28,10 +28,8 @@ public class Letter : MonoBehaviour, IInteractables
     }
     public bool Interact(Interactor interactor)
     {
-        // Multiplies into the stored volume, so each read shrinks it further when sfxVolume is
-        // below 1.
-        readBook.volume *= PlayerPrefs.GetFloat("sfxVolume");
-        readBook.PlayOneShot(readBook.clip);
+        // Scales this one read's sound by sfxVolume; the stored volume stays as it is.
+        readBook.PlayOneShot(readBook.clip, PlayerPrefs.GetFloat("sfxVolume"));
         GetComponent<DialogueTrigger>().TriggerDialogue();
         letterCounter = GameObject.Find("LetterCounter").GetComponent<LetterCounter>();
         // Locks the letter for 60 seconds, hiding the prompt until then.

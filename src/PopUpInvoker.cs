@@ -37,11 +37,15 @@ public class PopUpInvoker : MonoBehaviour
     /// <summary>
     /// The content is a copy parented here at scale 1; the passed object is left untouched. The
     /// copy must carry a RectTransform. An unfinished fade is force-completed first, so a pending
-    /// close never takes the new copy.
+    /// close never takes the new copy, and an earlier copy still here is destroyed.
     /// </summary>
     public virtual void SetContent(GameObject inputContent)
     {
         timerInst?.manager?.ForceCompleteInstance(timerInst);
+        if (this.content)
+        {
+            Destroy(this.content);
+        }
 
         this.content = Instantiate(inputContent);
         this.content.transform.SetParent(transform);

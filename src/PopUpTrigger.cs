@@ -39,10 +39,15 @@ public class PopUpTrigger : InvokerTouchableObject
     }
 
     /// <summary>
-    /// Removes only this component, and only once the trigger has already fired.
+    /// Removes only this component, and only once the trigger has already fired; its listener
+    /// leaves the invoker's bus with it.
     /// </summary>
     public virtual void OnPopUpClose()
     {
-        if (isTouched) Destroy(this);
+        if (isTouched)
+        {
+            FindObjectOfType<PopUpInvoker>().signalBus.Off("popUpClose", OnPopUpClose);
+            Destroy(this);
+        }
     }
 }
