@@ -6,12 +6,12 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The rules Ellie's jobs rest on (issue 4): her state graph's refusals, BaseStats' emotion
+/// The rules Ellie's play rests on: her state graph's refusals, BaseStats' emotion
 /// factors, TimerManager's modes, SignalBus's typed dispatch.
 /// </summary>
 public class EllieRulesTests
 {
-    static EllieEntity Room() => EllieJobsTests.Room();
+    static EllieEntity Room() => EllieTests.Room();
 
     [Fact]
     public void EllieStateGraph_RefusesMovesWithoutAnEdge()

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using static WorldBuilder;
 
-/// <summary>The rules the enemy jobs rest on: the emotion matchup, the weighted pick.</summary>
+/// <summary>The rules the enemies rest on: the emotion matchup, the weighted pick.</summary>
 public class EnemyRulesTests
 {
     static BillEnemyEntity Bill => SceneBuilder.Enemy;

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using static LevelBuilder;
 
-/// <summary>The rules the level jobs rest on: the door chain, the room endings, the dialogue queue.</summary>
+/// <summary>The rules the levels rest on: the door chain, the room endings, the dialogue queue.</summary>
 public class LevelRulesTests
 {
     static readonly string[] Chain =
@@ -17,7 +17,7 @@ public class LevelRulesTests
         var doorRoom = Room(() => SceneBuilder.BuildDoor(new Vector3(0, 5, 0)));
         EngineHost.Reset();
         foreach (var scene in Chain) UnityEngine.SceneManagement.SceneManager.Register(scene, doorRoom);
-        EngineHost.Start(Chain[1]); // the first hop is LevelJobsTests' door
+        EngineHost.Start(Chain[1]); // the first hop is LevelTests' door
         EngineHost.RunFrames(2);
         var visited = new List<string> { Scene };
         while (Scene != "Park")

@@ -60,11 +60,7 @@ namespace UnityEngine
         public static T[] FindObjectsOfType<T>(bool includeInactive = false) where T : Object => Engine.FindAll<T>(includeInactive, false).ToArray();
         public static T FindAnyObjectByType<T>() where T : Object => FindObjectOfType<T>();
 
-        public static Object FindAnyObjectByType(Type type)
-        {
-            var l = Engine.FindAll<Object>(false, false);
-            return l.Find(type.IsInstanceOfType);
-        }
+        public static Object FindAnyObjectByType(Type type) => Engine.FindAll<Object>(false, false).Find(type.IsInstanceOfType);
 
         // ---- Instantiate ----
 

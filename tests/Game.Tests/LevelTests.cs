@@ -11,8 +11,8 @@ using UnityEngine.UI;
 using Xunit;
 using static LevelBuilder;
 
-/// <summary>One test per job of the levels issue, through the game's classes as a scene joins them.</summary>
-public class LevelJobsTests
+/// <summary>One test per level feature, through the game's classes as a scene joins them.</summary>
+public class LevelTests
 {
     [Fact]
     public void Door_E_FillsTheLoadingBarAndLoadsTheNextSceneOnce()

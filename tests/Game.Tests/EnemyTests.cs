@@ -6,8 +6,8 @@ using Xunit;
 using static WorldBuilder;
 using Object = UnityEngine.Object;
 
-/// <summary>The enemy, boss and world-object jobs, each from its start as the scene joins the parts.</summary>
-public class EnemyJobsTests
+/// <summary>The enemies, bosses and world objects, each from its start as the scene joins the parts.</summary>
+public class EnemyTests
 {
     static BillEnemyEntity Bill => SceneBuilder.Enemy;
     static EllieEntity Ellie => SceneBuilder.Ellie;
@@ -423,15 +423,15 @@ public class EnemyJobsTests
             // A ramp from y -4 up to 0, its points 0..4 above its object, entered from its foot. It
             // reads the body's world y against its points, so its depth runs from depthEnd at the foot.
             var ramp = SceneBuilder.Obj("Ramp", null, 10, -4);
-            var slope = ramp.AddComponent<AscenderComp>();
-            var shape = SceneBuilder.Obj("slope", ramp);
-            var comp = shape.AddComponent<ColliderLayerComp>();
+            var ascender = ramp.AddComponent<AscenderComp>();
+            var slope = SceneBuilder.Obj("slope", ramp);
+            var comp = slope.AddComponent<ColliderLayerComp>();
             comp.collisionLayers.Add("slope");
             comp.targetLayers.Add("movebox");
             (comp.depthStart, comp.depthEnd) = (0f, 4f);
-            shape.AddComponent<PolygonCollider2D>().points = new[] { new Vector2(-1, 0), new Vector2(1, 0), new Vector2(1, 4), new Vector2(-1, 4) };
-            slope.slopeComp = shape;
-            slope.enterComps = new[] { SceneBuilder.Box(ramp, "foot", 0, -0.5f, 2, 1, "slope", "movebox", false).gameObject };
+            slope.AddComponent<PolygonCollider2D>().points = new[] { new Vector2(-1, 0), new Vector2(1, 0), new Vector2(1, 4), new Vector2(-1, 4) };
+            ascender.slopeComp = slope;
+            ascender.enterComps = new[] { SceneBuilder.Box(ramp, "foot", 0, -0.5f, 2, 1, "slope", "movebox", false).gameObject };
         });
         Assert.Equal(1f, body.transform.position.z, 3);
 

@@ -11,9 +11,9 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Ellie's jobs (issue 4), one test each, in the room the example builds, driven by its input.
+/// Ellie's actions, one test each, in the room the example builds, driven by its input.
 /// </summary>
-public class EllieJobsTests
+public class EllieTests
 {
     internal static EllieEntity Room()
     {
