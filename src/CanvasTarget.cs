@@ -35,8 +35,8 @@ public class CanvasTarget : MonoBehaviour
         ChangeColor(Color.clear);
         animator = GetComponent<Animator>();
         animator.enabled = false;
-        GameManager.SignalBus.On("preDashIndicateOn", OnPreDashIndicateOn);
-        GameManager.SignalBus.On("preDashIndicateOff", OnPreDashIndicateOff);
+        GameManager.SignalBus.On(GameManager.Signals.PreDashIndicateOn, OnPreDashIndicateOn);
+        GameManager.SignalBus.On(GameManager.Signals.PreDashIndicateOff, OnPreDashIndicateOff);
     }
 
     protected void ChangeColor(Color col)
@@ -57,8 +57,8 @@ public class CanvasTarget : MonoBehaviour
             ChangeColor(color);
         },
         (float t) => {
-            float zt = Easing.Cubic.In(t);
-            var col = Color.Lerp(Color.clear, color, zt);
+            float eased = Easing.Cubic.In(t);
+            var col = Color.Lerp(Color.clear, color, eased);
             ChangeColor(col);
         }, fadeTime);
         // Turned on right away, while the "off" path turns it off only once its fade completes.
@@ -74,8 +74,8 @@ public class CanvasTarget : MonoBehaviour
             ChangeColor(Color.clear);
         },
         (float t) => {
-            float zt = Easing.Cubic.In(t);
-            var col = Color.Lerp(color, Color.clear, zt);
+            float eased = Easing.Cubic.In(t);
+            var col = Color.Lerp(color, Color.clear, eased);
             ChangeColor(col);
         }, fadeTime);
     }

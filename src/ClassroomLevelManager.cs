@@ -85,8 +85,7 @@ public class ClassroomLevelManager : LevelManager
     /// original volume.
     /// </summary>
     public virtual void OnBossEnterTrigger() {
-        var camera = GameManager.Camera.cameraObject;
-        var cameraSource = camera.GetComponentInChildren<AudioSource>();
+        var cameraSource = GameManager.Camera.cameraObject.GetComponentInChildren<AudioSource>();
         // Volume captured before fading, so the fade-in restores it instead of fading up from
         // zero.
         var volume = cameraSource.volume;

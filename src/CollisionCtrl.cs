@@ -7,13 +7,13 @@ public class CollisionCtrl : MonoBehaviour
     /// Searches inactive children too. Each matching layer component adds its first Collider2D,
     /// which is null if it has none.
     /// </summary>
-    public virtual List<Collider2D> GetCollidersWithLayer(string n)
+    public virtual List<Collider2D> GetCollidersWithLayer(string layer)
     {
         List<Collider2D> output = new List<Collider2D>();
-        ColliderLayerComp[] colliderOutputs = GetComponentsInChildren<ColliderLayerComp>(true);
-        foreach (ColliderLayerComp colLayerComp in colliderOutputs)
+        ColliderLayerComp[] layerComps = GetComponentsInChildren<ColliderLayerComp>(true);
+        foreach (ColliderLayerComp colLayerComp in layerComps)
         {
-            if (!colLayerComp.collisionLayers.Contains(n))
+            if (!colLayerComp.collisionLayers.Contains(layer))
             {
                 continue;
             }

@@ -106,7 +106,7 @@ public class EllieActionCtrl : BaseActionCtrl
 
                 wasDashInputDown = true;
 
-                GameManager.SignalBus.Emit("preDashIndicateOn");
+                GameManager.SignalBus.Emit(GameManager.Signals.PreDashIndicateOn);
             }
 
             if (dash.IsUp() && wasDashInputDown)
@@ -115,7 +115,7 @@ public class EllieActionCtrl : BaseActionCtrl
 
                 wasDashInputDown = false;
 
-                GameManager.SignalBus.Emit("preDashIndicateOff");
+                GameManager.SignalBus.Emit(GameManager.Signals.PreDashIndicateOff);
             }
         }
 
@@ -221,10 +221,9 @@ public class EllieActionCtrl : BaseActionCtrl
                 // check if actionState is postattack
                 if (actionState.isCurrentState("POSTATTACK"))
                 {
-                    float wait = actionCoolDown;
                     atkTimerInst = Ellie.Timer.SetTimeout(
                         () => { afterAttack(); },
-                        wait,
+                        actionCoolDown,
                         TimeProcessMode.IDLE
                     );
                 }
@@ -252,8 +251,8 @@ public class EllieActionCtrl : BaseActionCtrl
                     Ellie.Timer.ForceCompleteInstance(atkTimerInst);
                     return;
                 }
-                var obj = attackHitBox.GetComponent<ColliderLayerComp>()?.GetCurrentCollisions(attackHitBox);
-                foreach (var contact in obj)
+                var contacts = attackHitBox.GetComponent<ColliderLayerComp>()?.GetCurrentCollisions(attackHitBox);
+                foreach (var contact in contacts)
                 {
                     contact.GetComponent<ColliderLayerComp>();
                     var e = contact.GetComponentInAncestors<IDamageable>();

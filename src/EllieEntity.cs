@@ -246,14 +246,14 @@ public class EllieEntity : EntitiesNS.CharacterEntity
       InitializeVisibilityHandlers();
       // Two handlers share the "emotionChange" signal: one plays the change sound, the other swaps
       // camera filters. The old filter is closed before the new one is added.
-      emotionModel.signalBus.On("emotionChange", ()=>{
+      emotionModel.signalBus.On(EmotionNS.EmotionModel.Signals.EmotionChange, ()=>{
          DoEmotionChange();
       })
-      .On<Dictionary<string, EmotionNS.Emotion>>("emotionChange", (data) => 
+      .On<Dictionary<string, EmotionNS.Emotion>>(EmotionNS.EmotionModel.Signals.EmotionChange, (data) => 
       {
-         var old = data["old"];
-         var test = data["new"];
-         switch (old)
+         var oldEmotion = data["old"];
+         var newEmotion = data["new"];
+         switch (oldEmotion)
          {
             case EmotionNS.Emotion.JOY:
                GameManager.Camera.CloseCameraFilter("joy");
@@ -268,7 +268,7 @@ public class EllieEntity : EntitiesNS.CharacterEntity
                GameManager.Camera.CloseCameraFilter("fear");
             break;
          }
-         switch (test)
+         switch (newEmotion)
          {
             case EmotionNS.Emotion.JOY:
                GameManager.Camera.AddCameraFilter("joy");
@@ -453,10 +453,10 @@ public class EllieEntity : EntitiesNS.CharacterEntity
             }.Select(st => st.ToString()).ToArray(),State.ACT.ToString()
       );
       // Cutscene signals force the state directly to ACT or IDLE.
-      GameManager.SignalBus.On("enterCutScene", ()=>{
+      GameManager.SignalBus.On(GameManager.Signals.EnterCutScene, ()=>{
          actionState.SwitchToState(State.ACT.ToString());
       });
-      GameManager.SignalBus.On("exitCutScene", ()=>{
+      GameManager.SignalBus.On(GameManager.Signals.ExitCutScene, ()=>{
          actionState.SwitchToState(State.IDLE.ToString());
       });
    }
@@ -685,26 +685,26 @@ public class EllieEntity : EntitiesNS.CharacterEntity
          // volume of 0.8 becomes 0.4, and the sound stops when the fade ends.
          Timer.SetTimeout(()=>{
             AudioCtrl.StopAudio(hurtAudio);
-         },new Action<float>((t)=>{
+         },(t)=>{
             hurtAudio.volume = volume*(1-t);
-         }),0.8f);
+         },0.8f);
          GameManager.Camera.CloseCameraFilter("hurt");
-         foreach (SpriteRenderer x in sprRenderers)
+         foreach (SpriteRenderer spriteRenderer in sprRenderers)
          {
-            Color bx = x.color;
-            alphas[x] = x.color.a;
-            bx.a *= alphaMult;
-            x.color = bx;
+            Color color = spriteRenderer.color;
+            alphas[spriteRenderer] = spriteRenderer.color.a;
+            color.a *= alphaMult;
+            spriteRenderer.color = color;
          }
          Timer?.SetTimeout(()=>{
             HurtBox.enabled = true;
             HurtBox.gameObject.SetActive(true);
             moveComp.EnableCollisionForTarget("entity");
-            foreach (SpriteRenderer x in sprRenderers)
+            foreach (SpriteRenderer spriteRenderer in sprRenderers)
             {
-               Color bx = x.color;
-               bx.a = alphas[x];
-               x.color = bx;
+               Color color = spriteRenderer.color;
+               color.a = alphas[spriteRenderer];
+               spriteRenderer.color = color;
             }
          },actionCtrl.postHurtTime); 
       },actionCtrl.hurtTime); 
@@ -719,7 +719,6 @@ public class EllieEntity : EntitiesNS.CharacterEntity
       {
          return false;
       }
-      var stats = Stats as EllieStats;
       if (Stats.HP >= stats.maxHP)
       {
          return false;
@@ -795,13 +794,13 @@ public class EllieEntity : EntitiesNS.CharacterEntity
          var result = EmotionNS.EmotionModel.CompareEmotion(CurrentEmotion, attackerEmotion);
          if(result > 0)
          {
-            var healed = Hurt(amt*hurtEmotionMultiplier);
-            if (healed)
+            var hurt = Hurt(amt*hurtEmotionMultiplier);
+            if (hurt)
             {
                // The character turns to face back toward where the hit came from.
                FacingDirection = -dir;
             }
-            return healed;
+            return hurt;
          }
          else if (result < 0)
          {
@@ -836,8 +835,8 @@ public class EllieEntity : EntitiesNS.CharacterEntity
       {
          return false;
       }
-      var o = target.TakeDamage(this, dmg, dir);
-      if (!o)
+      var damaged = target.TakeDamage(this, dmg, dir);
+      if (!damaged)
       {
          return false;
       }
@@ -845,13 +844,12 @@ public class EllieEntity : EntitiesNS.CharacterEntity
       {
          pushable.TryPush(dir, knockBackPower, knockBackTime);
       }
-      return o;
+      return damaged;
    }
 
    public override void Do<T>(Action<T> action)
    {
-      var c = gameObject.GetComponentInChildren<T>();
-      action.Invoke(c);
+      action.Invoke(gameObject.GetComponentInChildren<T>());
    }
 
    public override void DoInteract()
@@ -978,11 +976,11 @@ public class EllieEntity : EntitiesNS.CharacterEntity
       Timer.SetTimeout(()=>{
          TryMove(dir,speed);
          DoPush();
-      }, new Action<float>((t)=>{
+      }, (t)=>{
          var x = Easing.Quadratic.In(t); 
          var push = Mathf.Lerp(0,speed,1-t);
          TryMove(dir,push);
-      }),time);
+      },time);
       return true;
    }
 }

@@ -14,10 +14,10 @@ public class EllieInputCtrl : BaseInputCtrl
     protected override void CheckPlayStateInputs()
     {
         float dt = Time.unscaledDeltaTime;
-        var inputAction = inputs.Values.ToArray();
+        var inputActions = inputs.Values.ToArray();
 
         if (!Ellie) return;
-        PlayerInputs.ProcessInputActions(inputAction, dt);
+        PlayerInputs.ProcessInputActions(inputActions, dt);
     }
 
     /// <summary>
@@ -27,10 +27,10 @@ public class EllieInputCtrl : BaseInputCtrl
     {
         if (!inputs.ContainsKey("Move")) return;
 
-        Vector2 magnitude = val.Get<Vector2>();
-        inputs["Move"].Set(magnitude);
+        Vector2 moveValue = val.Get<Vector2>();
+        inputs["Move"].Set(moveValue);
 
-        if (magnitude != Vector2.zero)
+        if (moveValue != Vector2.zero)
         {
             inputs["Move"].ResetPress();
             inputs["Move"].Press();

@@ -34,10 +34,10 @@ public class EllieMoveCtrl : BaseMoveCtrl
     /// </summary>
     protected override void Start()
     {
-        var c = moveCollider.GetComponent<ColliderLayerComp>();
-        c.OnDetectCollisionEnter((Collider2D col) => OnDetectColliderEnter(col));
-        c.OnDetectCollisionStep((Collider2D col) => OnDetectColliderStep(col));
-        c.OnDetectCollisionExit((Collider2D col) => OnDetectColliderExit(col));
+        var colliderComp = moveCollider.GetComponent<ColliderLayerComp>();
+        colliderComp.OnDetectCollisionEnter((Collider2D col) => OnDetectColliderEnter(col));
+        colliderComp.OnDetectCollisionStep((Collider2D col) => OnDetectColliderStep(col));
+        colliderComp.OnDetectCollisionExit((Collider2D col) => OnDetectColliderExit(col));
     }
     protected virtual void LateUpdate()
     {
@@ -164,13 +164,13 @@ public class EllieMoveCtrl : BaseMoveCtrl
             // along walls instead of stopping.
             if (!moved)
             {
-                Vector2 tl = GameManager.GetDirectionNext(motionDir, 1);
-                moved = TryMove(tl, actualMovementSpeed);
+                Vector2 clockwiseDir = GameManager.GetDirectionNext(motionDir, 1);
+                moved = TryMove(clockwiseDir, actualMovementSpeed);
             }
             if (!moved)
             {
-                Vector2 tl = GameManager.GetDirectionNext(motionDir, -1);
-                moved = TryMove(tl, actualMovementSpeed);
+                Vector2 anticlockwiseDir = GameManager.GetDirectionNext(motionDir, -1);
+                moved = TryMove(anticlockwiseDir, actualMovementSpeed);
             }
 
             if (moved && Ellie.actionState.isCurrentState("RUN"))
@@ -241,7 +241,7 @@ public class EllieMoveCtrl : BaseMoveCtrl
 
         if (oldFacingDir != facingDir)
         {
-            signalBus.Emit("facingDirectionChange", new Dictionary<string, Vector2>
+            signalBus.Emit(Signals.FacingDirChange, new Dictionary<string, Vector2>
             {
                 {"old", oldFacingDir },
                 {"new", facingDir }
@@ -252,7 +252,7 @@ public class EllieMoveCtrl : BaseMoveCtrl
 
         if (oldInputDir != inputDir)
         {
-            signalBus.Emit("inputDirectionChange", new Dictionary<string, Vector2>
+            signalBus.Emit(Signals.InputDirChange, new Dictionary<string, Vector2>
             {
                 {"old", oldInputDir },
                 {"new", inputDir }
@@ -263,7 +263,7 @@ public class EllieMoveCtrl : BaseMoveCtrl
 
         if (oldMotionDir != motionDir)
         {
-            signalBus.Emit("motionDirectionChange", new Dictionary<string, Vector2>
+            signalBus.Emit(Signals.MotionDirChange, new Dictionary<string, Vector2>
             {
                 {"old", oldMotionDir },
                 {"new", motionDir }
@@ -278,14 +278,14 @@ public class EllieMoveCtrl : BaseMoveCtrl
         // Movement only works on a kinematic body; otherwise it reports not moved.
         if (!rb || !rb.isKinematic) return false;
 
-        ColliderLayerComp collider = moveCollider.GetComponent<ColliderLayerComp>();
+        ColliderLayerComp colliderComp = moveCollider.GetComponent<ColliderLayerComp>();
 
         // Check for potential collisions
         float dt = Time.fixedDeltaTime;
         // collisionOffset pads the cast so the body stops just short of colliders. A hit whose
         // collider is in cacheCollisions is ignored once and removed from the cache.
         float distance = moveSpd * dt + collisionOffset;
-        var castCollisions = collider.Cast(moveCollider, direction, distance);
+        var castCollisions = colliderComp.Cast(moveCollider, direction, distance);
         foreach (var rayCol in castCollisions.ToArray())
         {
             var col = rayCol.collider;

@@ -15,23 +15,23 @@ public class EllieSpriteCtrl : BaseSpriteCtrl {
 	protected override void Start() {
 		base.Start();
 		Ellie.actionState.signalBus.Subscribe<Dictionary<string, object>>("stateChange", OnActionStateChange);
-		Ellie.MoveCtrl.signalBus.Subscribe("facingDirectionChange", OnFacingDirectionChange);
+		Ellie.MoveCtrl.signalBus.Subscribe(BaseMoveCtrl.Signals.FacingDirChange, OnFacingDirectionChange);
 		if (!colorPalettes) {
 			colorPalettes = GetComponent<ColorPaletteAnimator>();
 		}
 
 		// Shared by the emotion signals and the call below, so the palette and tint are right from
 		// the first frame, not only after the first emotion change.
-		System.Action oec = () => {
+		System.Action onEmotionChange = () => {
 			int index = GameManager.GetEmotionIndex(Ellie.CurrentEmotion);
 			colorPalettes.SetCurrentPalette(index);
 			CheckEmotion();
 		};
 		Ellie.EmotionModel.signalBus.Subscribe(
-			new string[] { "emotionChange", "emotionReset" },
-			oec
+			new string[] { EmotionNS.EmotionModel.Signals.EmotionChange, EmotionNS.EmotionModel.Signals.EmotionReset },
+			onEmotionChange
 		);
-		oec.Invoke();
+		onEmotionChange.Invoke();
 	}
 
 	protected override void FixedUpdate() {
@@ -43,9 +43,9 @@ public class EllieSpriteCtrl : BaseSpriteCtrl {
 	protected override void CheckEmotion() {
 		// Palette 0 holds the base avatar colour at index 0 and one colour per emotion at the
 		// emotion's index.
-		SerialList<Color> col = colorPalettes.palettes[0];
+		SerialList<Color> basePalette = colorPalettes.palettes[0];
 		int index = GameManager.GetEmotionIndex(Ellie.CurrentEmotion);
-		Color emotColor = col[index];
+		Color emotColor = basePalette[index];
 		Color avatarColor = colorPalettes.palettes[0][0];
 		float emotAmt = Ellie.EmotionModel.amount;
 
@@ -93,14 +93,14 @@ public class EllieSpriteCtrl : BaseSpriteCtrl {
 			// Directions run clockwise from 0 at the top; 5 to 7 reuse the right-side clips and
 			// mirror them.
 			switch (currDir) {
-				case 0: animStateName = animStateName + "-T"; break;
-				case 1: animStateName = animStateName + "-TR"; break;
-				case 2: animStateName = animStateName + "-R"; break;
-				case 3: animStateName = animStateName + "-BR"; break;
-				case 4: animStateName = animStateName + "-B"; break;
-				case 5: animStateName = animStateName + "-BR"; doFlip = true; break;
-				case 6: animStateName = animStateName + "-R"; doFlip = true; break;
-				case 7: animStateName = animStateName + "-TR"; doFlip = true; break;
+				case GameManager.DIR_IND_TOP: animStateName = animStateName + "-T"; break;
+				case GameManager.DIR_IND_TOP_RIGHT: animStateName = animStateName + "-TR"; break;
+				case GameManager.DIR_IND_RIGHT: animStateName = animStateName + "-R"; break;
+				case GameManager.DIR_IND_BOTTOM_RIGHT: animStateName = animStateName + "-BR"; break;
+				case GameManager.DIR_IND_BOTTOM: animStateName = animStateName + "-B"; break;
+				case GameManager.DIR_IND_BOTTOM_LEFT: animStateName = animStateName + "-BR"; doFlip = true; break;
+				case GameManager.DIR_IND_LEFT: animStateName = animStateName + "-R"; doFlip = true; break;
+				case GameManager.DIR_IND_TOP_LEFT: animStateName = animStateName + "-TR"; doFlip = true; break;
 			}
 		}
 		if (currentAnimObj.isCollective == true) {
