@@ -46,24 +46,24 @@ public class AngeleyeActionCtrl : EnemyActionCtrl {
 		if (!newFireball) { return; }
 		AngeleyeMoveCtrl angelMoveCtrl = Angel.MoveCtrl as AngeleyeMoveCtrl;
 
-		var angelEyes = GameObject.Find("AngelEye");
+		var angelEye = GameObject.Find("AngelEye");
 
-		newFireball.transform.SetParent(angelEyes.transform.parent);
+		newFireball.transform.SetParent(angelEye.transform.parent);
 
-		BlastRay mover = newFireball.GetComponentInChildren<BlastRay>();
+		BlastRay ray = newFireball.GetComponentInChildren<BlastRay>();
 		// The ray direction points from the target to the eye; its angle sets the spawn rotation.
-		mover.rotation = transform.position - angelMoveCtrl.target.position;
-		mover.spread = Enemy.Stats.SPD * blastSpeed;
+		ray.rotation = transform.position - angelMoveCtrl.target.position;
+		ray.spread = Enemy.Stats.SPD * blastSpeed;
 		// Multiplies the prefab's own power, so the prefab value acts as a per-ray scale on ATK.
-		mover.atkPower *= Enemy.Stats.ATK;
-		mover.emotion = Enemy.CurrentEmotion;
-		mover.isDead = false;
+		ray.atkPower *= Enemy.Stats.ATK;
+		ray.emotion = Enemy.CurrentEmotion;
+		ray.isDead = false;
 
-		Quaternion currAngle = mover.transform.rotation;
-		mover.transform.Rotate(new Vector3(0, 0, mover.rotation.Angle()));
-		mover.transform.position = fireball.transform.position;
+		Quaternion currAngle = ray.transform.rotation;
+		ray.transform.Rotate(new Vector3(0, 0, ray.rotation.Angle()));
+		ray.transform.position = fireball.transform.position;
 		// The ray starts at zero width and height.
-		mover.transform.localScale = new Vector3(0, 0, 1);
+		ray.transform.localScale = new Vector3(0, 0, 1);
 		newFireball.SetActive(true);
 
 		// Completing the attack timer right away moves straight to POSTATTACK and its cooldown.

@@ -77,10 +77,10 @@ public class AngeleyeMoveCtrl : EnemyMoveCtrl {
 		if (isAnticipating) { return; }
 
 		EnemyActionCtrl actionCtrl = Enemy.ActionCtrl as EnemyActionCtrl;
-		ColliderLayerComp collidlc = collider.GetComponent<ColliderLayerComp>();
+		ColliderLayerComp colliderLayerComp = collider.GetComponent<ColliderLayerComp>();
 		ColliderLayerComp aggroBoxColLayerComp = aggroBoxCollider.GetComponent<ColliderLayerComp>();
 
-		if (collidlc && collidlc.collisionLayers.Contains("player")) {
+		if (colliderLayerComp && colliderLayerComp.collisionLayers.Contains("player")) {
 			target = collider.transform;
 			aggroBoxColLayerComp.EnableCollisionForLayer("player");
 

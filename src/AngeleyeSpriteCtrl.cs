@@ -16,9 +16,8 @@ public class AngeleyeSpriteCtrl : EnemySpriteCtrl {
 			animator.speed = 0;
 			return false;
 		}
-		float finalSpeedMultiplier = speedMultiplier;
 
-		animator.speed = currentAnimObj.speed * finalSpeedMultiplier;
+		animator.speed = currentAnimObj.speed * speedMultiplier;
 		animStateName = currentAnimObj.animations[animIndex];
 		prevAnimation = currentAnimation;
 		currentAnimation = animStateName;

@@ -43,12 +43,12 @@ public class AscenderComp : MonoBehaviour
             }
         }
 
-        ColliderLayerComp sloperComp = slopeComp.GetComponent<ColliderLayerComp>();
-        Collider2D sloperCollider = slopeComp.GetComponent<Collider2D>();
+        ColliderLayerComp slopeLayerComp = slopeComp.GetComponent<ColliderLayerComp>();
+        Collider2D slopeCollider = slopeComp.GetComponent<Collider2D>();
 
         List<Collider2D> slopeOverlaps = new List<Collider2D>();
 
-        sloperCollider.OverlapCollider(contactFilter, slopeOverlaps);
+        slopeCollider.OverlapCollider(contactFilter, slopeOverlaps);
 
         foreach (Collider2D possibleCollider in slopeOverlaps) {
             ColliderLayerComp lcomp = null;
@@ -62,8 +62,8 @@ public class AscenderComp : MonoBehaviour
                     return _pt+(Vector2)possibleCollider.transform.position;
                 }).ToArray().MidPoint();
             }
-            if (sloperComp.HasCollision(lcomp) &&
-                sloperCollider.OverlapPoint(checkTouch) &&
+            if (slopeLayerComp.HasCollision(lcomp) &&
+                slopeCollider.OverlapPoint(checkTouch) &&
                 !colliders.ContainsKey(possibleCollider)) {
                 foreach (ColliderLayerComp entComp in enterCompsList) {
                     if (entComp) {
@@ -102,10 +102,10 @@ public class AscenderComp : MonoBehaviour
                 }).ToArray().MidPoint();
             }
 
-            if (sloperCollider.OverlapPoint(checkTouch) &&
-                sloperComp.HasCollision(lcomp)) {
+            if (slopeCollider.OverlapPoint(checkTouch) &&
+                slopeLayerComp.HasCollision(lcomp)) {
                 // The slope collider must be a PolygonCollider2D, or this cast throws.
-                Rect2D rect = Rect2D.From(((PolygonCollider2D)sloperCollider).points);
+                Rect2D rect = Rect2D.From(((PolygonCollider2D)slopeCollider).points);
 
                 float t = rect.yMin.LerpT(rect.yMax,checkTouch.y);
                 print($"a: {rect.yMin}");
@@ -130,7 +130,7 @@ public class AscenderComp : MonoBehaviour
                 colliders[possibleCollider] = t;
 
 
-                float depth = sloperComp.depthStart.Lerp(sloperComp.depthEnd,t);
+                float depth = slopeLayerComp.depthStart.Lerp(slopeLayerComp.depthEnd,t);
                 Rigidbody2D rig = possibleCollider.attachedRigidbody;
                 // Bodies without a rigidbody stay tracked but are never moved.
                 if (rig) {
@@ -141,11 +141,11 @@ public class AscenderComp : MonoBehaviour
             } else {
                 // On leaving, the body snaps to the nearer end: a last fraction of 0.7 gives
                 // depthEnd, 0.2 gives depthStart.
-                float targetCol = Mathf.Clamp(colliders[possibleCollider],0,1) < 0.5 ? sloperComp.depthStart : sloperComp.depthEnd;
+                float targetDepth = Mathf.Clamp(colliders[possibleCollider],0,1) < 0.5 ? slopeLayerComp.depthStart : slopeLayerComp.depthEnd;
                 Rigidbody2D rig = possibleCollider.attachedRigidbody;
                 if (rig) {
                     Vector3 pos = rig.transform.position;
-                    pos.z = targetCol;
+                    pos.z = targetDepth;
                     rig.transform.position = pos;
                 }
                 print("Exited: "+possibleCollider.gameObject.name);

@@ -81,10 +81,10 @@ public class AscenderStairComp : MonoBehaviour
         }
 
         // Copied because cache shrinks inside the loop.
-        Collider2D[] paths = new Collider2D[cache.Count];
-        cache.CopyTo(paths);
+        Collider2D[] heldColliders = new Collider2D[cache.Count];
+        cache.CopyTo(heldColliders);
 
-        foreach (Collider2D collider in paths) {
+        foreach (Collider2D collider in heldColliders) {
             // A collider destroyed while held is dropped at once.
             if (!collider) {
                 cache.Remove(collider);

@@ -24,9 +24,9 @@ public class AudioOverlapPlayer : MonoBehaviour
         }
     }
 
-    private void PlaySound(int clip, float volumeScale)
+    private void PlaySound(int clipIndex, float volumeScale)
     {
-        // clip must be a valid index into audioClip.
-        audio.PlayOneShot(audioClip[clip], volumeScale);
+        // clipIndex must be a valid index into audioClip.
+        audio.PlayOneShot(audioClip[clipIndex], volumeScale);
     }
 }

@@ -142,10 +142,10 @@ public abstract class BaseEnemyEntity : LiveEntity
     {
         get
         {
-            var hbs = GuardBoxes;
-            if (hbs.Length == 0)
+            var guardBoxes = GuardBoxes;
+            if (guardBoxes.Length == 0)
                 return null;
-            return hbs[0];
+            return guardBoxes[0];
         }
     }
 
@@ -175,10 +175,10 @@ public abstract class BaseEnemyEntity : LiveEntity
     {
         get
         {
-            var hbs = TriggerBoxes;
-            if (hbs.Length == 0)
+            var triggerBoxes = TriggerBoxes;
+            if (triggerBoxes.Length == 0)
                 return null;
-            return hbs[0];
+            return triggerBoxes[0];
         }
     }
 
@@ -200,10 +200,10 @@ public abstract class BaseEnemyEntity : LiveEntity
     {
         get
         {
-            var hbs = MoveColliders;
-            if (hbs.Length == 0)
+            var moveColliders = MoveColliders;
+            if (moveColliders.Length == 0)
                 return null;
-            return hbs[0];
+            return moveColliders[0];
         }
     }
     public override Rigidbody2D KinematicBody
@@ -408,13 +408,13 @@ public abstract class BaseEnemyEntity : LiveEntity
             moveComp.DisableCollisionForTarget("entity");
             SpriteRenderer[] sprRenderers = SpriteCtrl.GetComponentsInChildren<SpriteRenderer>();
             Dictionary<SpriteRenderer, float> alphas = new Dictionary<SpriteRenderer, float>();
-            float fadeAlpa = actionCtrl.hurtFadeAlpha;
+            float fadeAlpha = actionCtrl.hurtFadeAlpha;
 
             foreach (var spr in sprRenderers)
             {
                 var color = spr.color;
                 alphas[spr] = spr.color.a;
-                color.a *= fadeAlpa;
+                color.a *= fadeAlpha;
                 spr.color = color;
 
             }
@@ -589,12 +589,12 @@ public abstract class BaseEnemyEntity : LiveEntity
             }
         }
         // An unset or non-positive difficulty value counts as 1, so the damage is left unchanged.
-        float diff = PlayerPrefs.GetFloat("difficulty");
-        if (diff <= 0)
+        float difficulty = PlayerPrefs.GetFloat("difficulty");
+        if (difficulty <= 0)
         {
-            diff = 1f;
+            difficulty = 1f;
         }
-        dmg *= diff;
+        dmg *= difficulty;
         if (!didHit)
         {
             return false;
@@ -602,9 +602,9 @@ public abstract class BaseEnemyEntity : LiveEntity
         bool hit = target.TakeDamage(this, dmg, dir);
         if (hit)
         {
-            if (target is IPushable pusher)
+            if (target is IPushable pushable)
             {
-                pusher.TryPush(dir, knockBackPower, knockBackTime);
+                pushable.TryPush(dir, knockBackPower, knockBackTime);
             }
             (target as IEmotional)?.GainEmotion(CurrentEmotion, 0.334f);
             DoAttack();

@@ -129,8 +129,6 @@ public abstract class BaseSpriteCtrl : MonoBehaviour
             return false;
         }
 
-        float speedMultiplier = this.speedMultiplier;
-
         animator.speed = currentAnimObj.speed * speedMultiplier;
 
         // Set the animation name.
@@ -149,30 +147,30 @@ public abstract class BaseSpriteCtrl : MonoBehaviour
             // mirrored, so 6 plays "-R" flipped. Any other value adds no suffix.
             switch (currDir)
             {
-                case 0:
+                case GameManager.DIR_IND_TOP:
                     animStateName += "-T";
                     break;
-                case 1:
+                case GameManager.DIR_IND_TOP_RIGHT:
                     animStateName += "-TR";
                     break;
-                case 2:
+                case GameManager.DIR_IND_RIGHT:
                     animStateName += "-R";
                     break;
-                case 3:
+                case GameManager.DIR_IND_BOTTOM_RIGHT:
                     animStateName += "-BR";
                     break;
-                case 4:
+                case GameManager.DIR_IND_BOTTOM:
                     animStateName += "-B";
                     break;
-                case 5:
+                case GameManager.DIR_IND_BOTTOM_LEFT:
                     animStateName += "-BR";
                     flipX = true;
                     break;
-                case 6:
+                case GameManager.DIR_IND_LEFT:
                     animStateName += "-R";
                     flipX = true;
                     break;
-                case 7:
+                case GameManager.DIR_IND_TOP_LEFT:
                     animStateName += "-TR";
                     flipX = true;
                     break;

@@ -81,11 +81,11 @@ public class BillEnemyEntity : BaseEnemyEntity
         {
             return;
         }
-        var parent = gameObject.transform;
+        var enemyTransform = gameObject.transform;
         // Moves this enemy's own transform 3 units down before spawning, so the orb appears below
         // where the enemy stood.
-        parent.position = transform.position + new Vector3(0, -3, 0);
-        var obj = GameObject.Instantiate(orbSpawnPrefab, parent.position, Quaternion.identity);
+        enemyTransform.position = transform.position + new Vector3(0, -3, 0);
+        var obj = GameObject.Instantiate(orbSpawnPrefab, enemyTransform.position, Quaternion.identity);
         obj.GetComponentInChildren<EmotionOrbInteractableObject>().emotion = CurrentEmotion;
     }
 

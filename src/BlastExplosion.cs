@@ -64,18 +64,17 @@ public class BlastExplosion : MonoBehaviour, IAttacker, ILiving
             }
             if (!isFound)
                 return;
-            var amt = atkPower;
             // Push direction points from the blast centre outward to the target.
             var dir = (Vector2)(coll.transform.position - transform.position).normalized;
-            TryAttack(target, amt, dir);
+            TryAttack(target, atkPower, dir);
         }
     }
 
     protected virtual void InitializeVisibilityHandlers()
     {
-        foreach (var visHandlers in gameObject.GetComponentsInChildren<VisibilityHandler>())
+        foreach (var visHandler in gameObject.GetComponentsInChildren<VisibilityHandler>())
         {
-            visHandlers.DisableComponents();
+            visHandler.DisableComponents();
         }
     }
 
@@ -93,8 +92,8 @@ public class BlastExplosion : MonoBehaviour, IAttacker, ILiving
         // Scale grows linearly, e.g. spreadSpeed 3 at 60 fps adds 0.05 per frame, about 3 units
         // per second.
         float delta = spreadSpeed * Time.deltaTime;
-        var targetScale = new Vector3(delta, delta, 1);
-        localScale += targetScale;
+        var growth = new Vector3(delta, delta, 1);
+        localScale += growth;
         transform.localScale = localScale;
     }
 

@@ -143,14 +143,14 @@ public class BlastProjectile : Projectile
         switch (dirIdx)
             {
                 // Top Clockwise
-                case 0: animator.Play("BlastT"); break;
-                case 1: animator.Play("BlastTR"); break;
-                case 2: animator.Play("BlastR"); break;
-                case 3: animator.Play("BlastBR"); break;
-                case 4: animator.Play("BlastB"); break;
-                case 5: animator.Play("BlastBR"); flip = true; break;
-                case 6: animator.Play("BlastR"); flip = true; break;
-                case 7: animator.Play("BlastTR"); flip = true; break;
+                case GameManager.DIR_IND_TOP: animator.Play("BlastT"); break;
+                case GameManager.DIR_IND_TOP_RIGHT: animator.Play("BlastTR"); break;
+                case GameManager.DIR_IND_RIGHT: animator.Play("BlastR"); break;
+                case GameManager.DIR_IND_BOTTOM_RIGHT: animator.Play("BlastBR"); break;
+                case GameManager.DIR_IND_BOTTOM: animator.Play("BlastB"); break;
+                case GameManager.DIR_IND_BOTTOM_LEFT: animator.Play("BlastBR"); flip = true; break;
+                case GameManager.DIR_IND_LEFT: animator.Play("BlastR"); flip = true; break;
+                case GameManager.DIR_IND_TOP_LEFT: animator.Play("BlastTR"); flip = true; break;
             }
 
        

@@ -149,10 +149,7 @@ public class BlastRay : MonoBehaviour, IAttacker, ILiving
             
             if (rn)
             {
-                if (rn is SpriteRenderer sr)
-                {
-                    sr.color = emoColor;
-                }
+                rn.color = emoColor;
             }
         }
     }
@@ -169,9 +166,9 @@ public class BlastRay : MonoBehaviour, IAttacker, ILiving
             bool isHurtbox = false;
 
             // Only the target's hurtboxes count, so touching its other colliders does no damage.
-            foreach (Collider2D hurtBoxes in target.HurtBoxes)
+            foreach (Collider2D hurtBox in target.HurtBoxes)
             {
-                if (coll == hurtBoxes)
+                if (coll == hurtBox)
                 {
                     isHurtbox = true;
                 }
@@ -182,7 +179,6 @@ public class BlastRay : MonoBehaviour, IAttacker, ILiving
                 return;
             }
 
-            float atkPower = this.atkPower;
             // Knockback uses the rotation field, not the ray's transform; a zero rotation gives a
             // zero push direction.
             Vector2 atkDir = rotation.normalized;

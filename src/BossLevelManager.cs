@@ -151,7 +151,7 @@ public class BossLevelManager : LevelManager
                 HPPacks.SetActive(true);
                 break;
             case "emotion":
-                GetEmotion();
+                ShowOppositeEmotionOrbs();
                 break;
             case "stamina":
                 SPPacks.SetActive(true);
@@ -163,24 +163,24 @@ public class BossLevelManager : LevelManager
     /// Shows orbs of the emotion opposite to each room's saved outcome: joy to anger, fear to sad,
     /// and back.
     /// </summary>
-    private void GetEmotion()
+    private void ShowOppositeEmotionOrbs()
     {
-        var j = PlayerPrefs.GetString("Room1");
-        var g = PlayerPrefs.GetString("Room2");
-        if (j == "JOY")
+        var room1Outcome = PlayerPrefs.GetString("Room1");
+        var room2Outcome = PlayerPrefs.GetString("Room2");
+        if (room1Outcome == "JOY")
         {
             AngerOrbs.SetActive(true);
         }
-        else if (j == "ANGER")
+        else if (room1Outcome == "ANGER")
         {
             JoyOrbs.SetActive(true);
         }
 
-        if (g == "FEAR")
+        if (room2Outcome == "FEAR")
         {
             SadOrbs.SetActive(true);
         }
-        else if (g == "SAD")
+        else if (room2Outcome == "SAD")
         {
             FearOrbs.SetActive(true);
         }

@@ -51,14 +51,14 @@ public class BrainyEnemyEntity : BaseEnemyEntity
     /// </summary>
     protected override void OnEnemyDefeat()
     {
-        float explodeTimer = 0.2f;
+        float hideDelay = 0.2f;
         if (!isExploded)
             Explode();
         Timer.SetTimeout(() =>
         {
             gameObject.SetActive(false);
             SpawnOrbOnDeath();
-        }, explodeTimer);
+        }, hideDelay);
     }
 
     /// <summary>

@@ -51,10 +51,9 @@ public class EmotionOrbInteractableObject : InteractableObject
         int emoIdx = GameManager.GetEmotionIndex(emotion);
         var emotionColor = emoPalette[emoIdx];
         var defaultColor = colorPalettes.palettes[0][0];
-        float amt = amount;
         // amount 0 gives the midpoint between palette entry 0 and the emotion colour; amount 1
         // gives the pure emotion colour.
-        var color = Color.Lerp(Color.Lerp(defaultColor, emotionColor, 0.5f), emotionColor, amt);
+        var color = Color.Lerp(Color.Lerp(defaultColor, emotionColor, 0.5f), emotionColor, amount);
 
 
         foreach (SpriteRenderer rn in renderersToColor)

@@ -103,7 +103,7 @@ public class EmotionPropObject : PropObject
             CollisionCtrl = GetComponentInChildren<CollisionCtrl>();
         }
 
-        GameManager.SignalBus.On<Emotion>("worldEmotionChange", OnEmotionChange);
+        GameManager.SignalBus.On<Emotion>(GameManager.Signals.WorldEmotionChange, OnEmotionChange);
 
     }
 

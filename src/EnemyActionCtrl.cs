@@ -69,9 +69,9 @@ public class EnemyActionCtrl : BaseActionCtrl {
 		}, (t) => {
 			// The first active hitbox wins; if none is active, attackHitBox stays null and no
 			// damage is dealt this step.
-			foreach (Collider2D go in attackHitBoxes) {
-				if (go.gameObject.activeSelf) {
-					attackHitBox = go;
+			foreach (Collider2D hitBox in attackHitBoxes) {
+				if (hitBox.gameObject.activeSelf) {
+					attackHitBox = hitBox;
 					break;
 				}
 			}
@@ -85,9 +85,9 @@ public class EnemyActionCtrl : BaseActionCtrl {
 				motionDir = (moveCtrl.target.position - comp.transform.position).normalized;
 				var collisions = comp.GetCurrentCollisions(attackHitBox);
 				foreach (var c in collisions) {
-					ColliderLayerComp c2 = c.GetComponent<ColliderLayerComp>();
-					if (!c2) { continue; }
-					if (!comp.HasCollision(c2, new string[] { "player", "hurtbox" })) { continue; }
+					ColliderLayerComp otherComp = c.GetComponent<ColliderLayerComp>();
+					if (!otherComp) { continue; }
+					if (!comp.HasCollision(otherComp, new string[] { "player", "hurtbox" })) { continue; }
 					var other = c.GetComponentInAncestors<IDamageable>();
 					// Skips the attacker itself and other enemies, so enemies never damage each
 					// other.
@@ -109,8 +109,8 @@ public class EnemyActionCtrl : BaseActionCtrl {
 			}
 
 			// The lunge eases out, starting at 0.1 and reaching MoveSpeed at the end of the swing.
-			float t2 = Easing.Quadratic.Out(t);
-			float vel = Mathf.Lerp(0.1f, Enemy.MoveSpeed, t2);
+			float easedT = Easing.Quadratic.Out(t);
+			float vel = Mathf.Lerp(0.1f, Enemy.MoveSpeed, easedT);
 			Enemy.MoveCtrl.TryMove(motionDir, vel);
 		}, attackTime, TimeProcessMode.FIXED);
 	}

@@ -64,9 +64,9 @@ public class EnemyMoveCtrl : BaseMoveCtrl
         // Aggro is set for any collider entering the box, but a target is only taken when the
         // collision is on the "player" layer.
         isAggro = true;
-        var hitColCom = aggroBoxCollider.GetComponent<ColliderLayerComp>();
+        var aggroColCom = aggroBoxCollider.GetComponent<ColliderLayerComp>();
         var otherColCom = collider.GetComponent<ColliderLayerComp>();
-        if (hitColCom.HasCollision(otherColCom, "player"))
+        if (aggroColCom.HasCollision(otherColCom, "player"))
         {
             target = otherColCom.transform;
         }
@@ -196,22 +196,22 @@ public class EnemyMoveCtrl : BaseMoveCtrl
 
             // Steering order: straight at the target first, then the next direction one way, then
             // the other way; if all three fail the enemy stands still this step.
-            var tryTangent = TryMove(motionDir, speed);
-            if (!tryTangent)
+            var moved = TryMove(motionDir, speed);
+            if (!moved)
             {
                 Vector2 tangent = GameManager.GetDirectionNext(motionDir);
-                tryTangent = TryMove(tangent, speed);
+                moved = TryMove(tangent, speed);
             }
 
-            if (!tryTangent)
+            if (!moved)
             {
                 Vector2 tangentOther = GameManager.GetDirectionNext(motionDir, -1);
-                tryTangent = TryMove(tangentOther, speed);
+                moved = TryMove(tangentOther, speed);
             }
 
             // A footstep clip starts only when a move succeeded and no earlier clip is still
             // playing, so steps never overlap.
-            if (tryTangent && moveClip != null)
+            if (moved && moveClip != null)
             {
                 if (runAudio == null)
                 {

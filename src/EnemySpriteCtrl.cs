@@ -38,16 +38,15 @@ public class EnemySpriteCtrl : BaseSpriteCtrl
     {
         // The tint comes from the first palette; entry 0 is the base colour and the emotion index
         // picks the target colour.
-        var color = colorPalettes.palettes[0];
+        var palette = colorPalettes.palettes[0];
         var i = GameManager.GetEmotionIndex(Enemy.CurrentEmotion);
-        var targetColor = color[i];
+        var targetColor = palette[i];
 
         // With spread 1 the outer Lerp returns the target colour exactly; lowering spread moves
         // the tint toward the midpoint of base and target, e.g. 0 gives that midpoint.
         float spread = 1.0f;
-        var color1 = color[0];
-        var color2 = targetColor;
-        var tColor = Color.Lerp(Color.Lerp(color1, color2, 0.5f), color2, spread);
+        var baseColor = palette[0];
+        var tColor = Color.Lerp(Color.Lerp(baseColor, targetColor, 0.5f), targetColor, spread);
 
         if (spriteRendererToColor) spriteRendererToColor.color = tColor;
         foreach (var renderer in renderersToColor)
@@ -77,8 +76,7 @@ public class EnemySpriteCtrl : BaseSpriteCtrl
             return false;
         }
 
-        float roundSpeed = speedMultiplier;
-        animator.speed = currentAnimObj.speed * roundSpeed;
+        animator.speed = currentAnimObj.speed * speedMultiplier;
 
         animStateName = currentAnimObj.animations[animIndex];
 

@@ -79,7 +79,7 @@ public class EntityEmotionBar : BaseEntityBar
         if (emotionalEntity == null)
             return;
 
-        Image emotionFaceSprite = emotionFaceObject.GetComponent<Image>();
+        Image emotionFaceImage = emotionFaceObject.GetComponent<Image>();
         SpriteRendererAnimator emoFaceAnimation = emotionFaceObject.GetComponent<SpriteRendererAnimator>();
         EmotionNS.EmotionModel emotionModel = emotionalEntity.EmotionModel;
         int index = 0;
@@ -94,7 +94,7 @@ public class EntityEmotionBar : BaseEntityBar
         }
 
         Sprite currentSprite = emoFaceAnimation.frames[index];
-        emotionFaceSprite.sprite = currentSprite;
+        emotionFaceImage.sprite = currentSprite;
     }
     
     protected override void LerpBar()
@@ -102,8 +102,8 @@ public class EntityEmotionBar : BaseEntityBar
         if (this.statsEntity == null)
             return;
 
-        float currentEmotion = this.statsEntity.Stats.EmotionAmount;
+        float emotionAmount = this.statsEntity.Stats.EmotionAmount;
         // EmotionAmount is used as a 0..1 fraction, so dividing by 1 leaves it unchanged.
-        this.bar.fillAmount = Mathf.Lerp(this.bar.fillAmount, (currentEmotion / 1f), this.lerpSpeed);
+        this.bar.fillAmount = Mathf.Lerp(this.bar.fillAmount, (emotionAmount / 1f), this.lerpSpeed);
     }
 }

@@ -29,9 +29,9 @@ public class EntityEmotionFillBar : BaseEntityBar
 
         // Rows 0, 1 and 2 give the max, mid and min colors that base.UpdateColor blends by fill
         // amount.
-        this.maxColor = GameManager.ColorPalettes.palettes[(int)0][i];
-        this.midColor = GameManager.ColorPalettes.palettes[(int)1][i];
-        this.minColor = GameManager.ColorPalettes.palettes[(int)2][i];
+        this.maxColor = GameManager.ColorPalettes.palettes[0][i];
+        this.midColor = GameManager.ColorPalettes.palettes[1][i];
+        this.minColor = GameManager.ColorPalettes.palettes[2][i];
 
         base.UpdateColor();
     }

@@ -14,14 +14,13 @@ public class EntityHPBar : BaseEntityBar
             return;
 
         float currentHP = this.statsEntity.Stats.HP;
-        float originalHP = this.statsEntity.Stats.MAX_HP;
+        float maxHP = this.statsEntity.Stats.MAX_HP;
 
         // Snaps to the target with no lerp; when MAX_HP is 0 the division gives Infinity or NaN.
-        float target = (currentHP / originalHP);
+        float target = (currentHP / maxHP);
         if (this.bar.fillAmount != target)
         {
-            float newValue = target;
-            this.bar.fillAmount = newValue;
+            this.bar.fillAmount = target;
         }
     }
 }

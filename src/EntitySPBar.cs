@@ -14,8 +14,8 @@ public class EntitySPBar : BaseEntityBar
             return;
 
         float currentSP = this.statsEntity.Stats.SP;
-        float originalSP = this.statsEntity.Stats.MAX_SP;
+        float maxSP = this.statsEntity.Stats.MAX_SP;
         // Eases toward SP / MAX_SP at lerpSpeed; when MAX_SP is 0 the target is not a number.
-        this.bar.fillAmount = Mathf.Lerp(this.bar.fillAmount, (currentSP / originalSP), this.lerpSpeed);
+        this.bar.fillAmount = Mathf.Lerp(this.bar.fillAmount, (currentSP / maxSP), this.lerpSpeed);
     }
 }

@@ -69,9 +69,8 @@ public class EyeballActionCtrl : EnemyActionCtrl
             atkAudio = Eyeball.AudioCtrl.PlayAudio("attack", -1);
 
             Eyeball.canShoot = false;
-            float moveSpeed = Enemy.MoveSpeed;
             // Recoil pushes opposite the facing for half the attack time.
-            Enemy.TryPush(-Enemy.FacingDirection, moveSpeed, atkTime / 2);
+            Enemy.TryPush(-Enemy.FacingDirection, Enemy.MoveSpeed, atkTime / 2);
 
             // Completes the timer right after firing, so POSTATTACK and the cool-down begin at
             // once.

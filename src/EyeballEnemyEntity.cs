@@ -52,8 +52,8 @@ public class EyeballEnemyEntity : BaseEnemyEntity
         }
 
         //If, for some reason, no inactive prefab is found, return a random one in the pool
-        int boomerIdx = UnityEngine.Random.Range(0, projectilePool.Count);
-        return projectilePool[boomerIdx];
+        int randomIdx = UnityEngine.Random.Range(0, projectilePool.Count);
+        return projectilePool[randomIdx];
     }
 
     public virtual void DoShoot()

@@ -36,9 +36,9 @@ public class EyeballMoveCtrl : EnemyMoveCtrl
         if (Enemy.IsAttacking()) return;
 
         isAggro = true;
-        var hitColCom = aggroBoxCollider.GetComponent<ColliderLayerComp>();
+        var aggroColCom = aggroBoxCollider.GetComponent<ColliderLayerComp>();
         var otherColCom = collider.GetComponent<ColliderLayerComp>();
-        if (hitColCom.HasCollision(otherColCom, "player"))
+        if (aggroColCom.HasCollision(otherColCom, "player"))
         {
             target = otherColCom.transform;
         }
@@ -159,21 +159,21 @@ public class EyeballMoveCtrl : EnemyMoveCtrl
             movementMultiplier = 1 * Enemy.Stats.MOV;
             float speed = movementSpeed * movementMultiplier;
 
-            var tryTangent = TryMove(motionDir, speed);
-            if (!tryTangent)
+            var moved = TryMove(motionDir, speed);
+            if (!moved)
             {
                 Vector2 tangent = GameManager.GetDirectionNext(motionDir);
-                tryTangent = TryMove(tangent, speed);
+                moved = TryMove(tangent, speed);
             }
 
-            if (!tryTangent)
+            if (!moved)
             {
                 Vector2 tangentOther = GameManager.GetDirectionNext(motionDir, -1);
-                tryTangent = TryMove(tangentOther, speed);
+                moved = TryMove(tangentOther, speed);
             }
 
             // Audio
-            if (tryTangent && moveClip != null)
+            if (moved && moveClip != null)
             {
                 if (runAudio == null)
                 {

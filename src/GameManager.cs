@@ -176,16 +176,16 @@ public class GameManager : MonoBehaviour {
     /// </summary>
     public static Vector2[] PreDirections {
         get {
-            float epsilon = 1;
+            float diagonalRatio = 1;
             return new[] {
                 new Vector2(0, 1).normalized, // N
-                new Vector2(1, 1 * epsilon).normalized,
+                new Vector2(1, 1 * diagonalRatio).normalized,
                 new Vector2(1, 0).normalized,
-                new Vector2(1, -1 * epsilon).normalized,
+                new Vector2(1, -1 * diagonalRatio).normalized,
                 new Vector2(0, -1).normalized,
-                new Vector2(-1, -1 * epsilon).normalized,
+                new Vector2(-1, -1 * diagonalRatio).normalized,
                 new Vector2(-1, 0).normalized,
-                new Vector2(-1, 1 * epsilon).normalized
+                new Vector2(-1, 1 * diagonalRatio).normalized
             };
         }
     }
@@ -298,14 +298,14 @@ public class GameManager : MonoBehaviour {
         facingDir.Normalize();
 
         return
-            facingDir == new Vector2(0, 1).normalized ? 0 :
-            facingDir == new Vector2(1, ratio).normalized ? 1 :
-            facingDir == new Vector2(1, 0).normalized ? 2 :
-            facingDir == new Vector2(1, -ratio).normalized ? 3 :
-            facingDir == new Vector2(0, -1).normalized ? 4 :
-            facingDir == new Vector2(-1, -ratio).normalized ? 5 :
-            facingDir == new Vector2(-1, 0).normalized ? 6 :
-            facingDir == new Vector2(-1, ratio).normalized ? 7 :
+            facingDir == new Vector2(0, 1).normalized ? DIR_IND_TOP :
+            facingDir == new Vector2(1, ratio).normalized ? DIR_IND_TOP_RIGHT :
+            facingDir == new Vector2(1, 0).normalized ? DIR_IND_RIGHT :
+            facingDir == new Vector2(1, -ratio).normalized ? DIR_IND_BOTTOM_RIGHT :
+            facingDir == new Vector2(0, -1).normalized ? DIR_IND_BOTTOM :
+            facingDir == new Vector2(-1, -ratio).normalized ? DIR_IND_BOTTOM_LEFT :
+            facingDir == new Vector2(-1, 0).normalized ? DIR_IND_LEFT :
+            facingDir == new Vector2(-1, ratio).normalized ? DIR_IND_TOP_LEFT :
             8;
     }
 

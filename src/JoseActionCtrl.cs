@@ -121,9 +121,9 @@ public class JoseActionCtrl : EnemyActionCtrl
 
             // Quadratic ease-out makes the lunge speed rise quickly from 0.1 toward full
             // MoveSpeed.
-            float tt = Easing.Quadratic.Out(t);
+            float easedT = Easing.Quadratic.Out(t);
 
-            float moveSpeed = Mathf.Lerp(0.1f, Enemy.MoveSpeed, tt);
+            float moveSpeed = Mathf.Lerp(0.1f, Enemy.MoveSpeed, easedT);
 
             // Runs on the fixed step so movement and hit checks line up with physics.
             Enemy.MoveCtrl.TryMove(moveDir, moveSpeed);

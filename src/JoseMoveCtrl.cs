@@ -74,18 +74,18 @@ public class JoseMoveCtrl : EnemyMoveCtrl
         // A hurt or dead enemy neither retargets nor moves.
         if(Enemy.IsHurting() || Enemy.IsDead()) return;
 
-        ColliderLayerComp lookCastCComp = lookCastCollider.GetComponent<ColliderLayerComp>();
-        ColliderLayerComp aggroBoxCompnt = aggroBoxCollider.GetComponent<ColliderLayerComp>();
+        ColliderLayerComp lookColCom = lookCastCollider.GetComponent<ColliderLayerComp>();
+        ColliderLayerComp aggroColCom = aggroBoxCollider.GetComponent<ColliderLayerComp>();
 
-        List<Collider2D> lookCollisions = lookCastCComp.GetCurrentCollisions(lookCastCollider);
-        List<Collider2D> aggroCollisions = aggroBoxCompnt.GetCurrentCollisions(aggroBoxCollider);
+        List<Collider2D> lookCollisions = lookColCom.GetCurrentCollisions(lookCastCollider);
+        List<Collider2D> aggroCollisions = aggroColCom.GetCurrentCollisions(aggroBoxCollider);
 
         // The target is only replaced while not attacking, so an attack keeps its target. If
         // several colliders match, the last one wins.
         foreach(Collider2D col in aggroCollisions)
         {
             ColliderLayerComp colComp = col.GetComponent<ColliderLayerComp>();
-            if(aggroBoxCompnt.HasCollision(colComp, "player"))
+            if(aggroColCom.HasCollision(colComp, "player"))
             {
                 if(!Enemy.IsAttacking())
                     target = colComp.transform;
@@ -101,7 +101,7 @@ public class JoseMoveCtrl : EnemyMoveCtrl
         {
             // With no target, the aggro box stops colliding with the player layer until the look
             // collider reports any collision again.
-            aggroBoxCompnt.DisableCollisionForLayer("player");
+            aggroColCom.DisableCollisionForLayer("player");
             motionDir = Vector2.zero;
         }
 
@@ -110,14 +110,14 @@ public class JoseMoveCtrl : EnemyMoveCtrl
             ColliderLayerComp colComp = col.GetComponent<ColliderLayerComp>();
             // Any look collision turns player collisions back on, even when the collider is not
             // the player.
-            aggroBoxCompnt.EnableCollisionForLayer("player");
+            aggroColCom.EnableCollisionForLayer("player");
 
             if(Enemy.IsAttacking()) break;
             
-            if(lookCastCComp.HasCollision(colComp, "player"))
+            if(lookColCom.HasCollision(colComp, "player"))
             {
                 target = colComp.transform;
-                List<RaycastHit2D> lookHits = lookCastCComp.Cast(lookCastCollider, facingDir, lookingDist);
+                List<RaycastHit2D> lookHits = lookColCom.Cast(lookCastCollider, facingDir, lookingDist);
 
                 // isPreAttacking stops a second timeout from being queued while the wind-up is
                 // still running.

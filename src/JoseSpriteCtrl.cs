@@ -19,8 +19,7 @@ public class JoseSpriteCtrl : EnemySpriteCtrl
             return false;
         }
         
-        float speedMult = speedMultiplier;
-        animator.speed = currentAnimObj.speed * speedMult;
+        animator.speed = currentAnimObj.speed * speedMultiplier;
         
         animStateName = currentAnimObj.animations[animIndex];
         prevAnimation = currentAnimation; 
@@ -33,22 +32,22 @@ public class JoseSpriteCtrl : EnemySpriteCtrl
             // 4–7 use them as drawn. Any other value gets no suffix and no flip.
             switch(currDir)
             {
-                case 0:
-                case 1:
+                case GameManager.DIR_IND_TOP:
+                case GameManager.DIR_IND_TOP_RIGHT:
                     animStateName += "-TR";
                     flip = true;                    
                     break;
-                case 2:
-                case 3:
+                case GameManager.DIR_IND_RIGHT:
+                case GameManager.DIR_IND_BOTTOM_RIGHT:
                     animStateName += "-BR";
                     flip = true;
                     break;
-                case 4:
-                case 5:
+                case GameManager.DIR_IND_BOTTOM:
+                case GameManager.DIR_IND_BOTTOM_LEFT:
                     animStateName += "-BR";
                     break;
-                case 6:
-                case 7:
+                case GameManager.DIR_IND_LEFT:
+                case GameManager.DIR_IND_TOP_LEFT:
                     animStateName += "-TR";
                     break;
                 default:

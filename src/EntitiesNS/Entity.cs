@@ -51,7 +51,7 @@ namespace EntitiesNS
         public abstract bool TryInteract(IInteractable interactable, Vector2 position);
         public abstract bool TryMove(Vector2 motionDir, float speed);
         public abstract bool TryPush(Vector2 dir, float speed, float time);
-        public abstract bool TryTouch(ITouchable interactable, Vector2 position);
+        public abstract bool TryTouch(ITouchable touchable, Vector2 position);
 
         #endregion
     }

@@ -148,7 +148,6 @@ namespace EntitiesNS
 
             foreach (var vh in GetComponentsInChildren<VisibilityHandler>())
             {
-                var list = vh.componentsToHandle;
                 vh.DisableComponents();
             }
         }
