@@ -44,7 +44,7 @@ public class CameraManager : MonoBehaviour
 
         // Cutscene signals show and hide the "cutscene" filter; it needs a matching entry in
         // cameraFilters.
-        GameManager.SignalBus.On("enterCutScene", () => AddCameraFilter("cutscene")).On("exitCutScene", () => CloseCameraFilter("cutscene"));
+        GameManager.SignalBus.On(GameManager.Signals.EnterCutScene, () => AddCameraFilter("cutscene")).On(GameManager.Signals.ExitCutScene, () => CloseCameraFilter("cutscene"));
     }
 
     // Update is called once per frame

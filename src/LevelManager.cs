@@ -36,8 +36,7 @@ public class LevelManager : MonoBehaviour
     }
 
     public virtual void ChangeEmotion(EmotionNS.Emotion emotion) {
-        var emo = emotion;
-        levelEmotion = emo;
+        levelEmotion = emotion;
     }
 
     /// <summary>

@@ -35,7 +35,7 @@ public class Orb : MonoBehaviour, IInteractables
         // The parent must carry an EmotionOrbInteractableObject giving the emotion and amount.
         orbObject = parent.GetComponent<EmotionOrbInteractableObject>();
         var ellieEntity = interactor.GetComponent<EllieEntity>();
-        var bookDlgHeader = "";
+        var orbDialogue = "";
         // Speaker header used for the tutorial dialogue below.
         var dlgHeader = "Dr Copeael";
         if (ellieEntity != null)
@@ -46,16 +46,16 @@ public class Orb : MonoBehaviour, IInteractables
         }
         if (SceneManager.GetActiveScene().name == "Tutorial")
         {
-            bookDlgHeader = ChooseDialogue(orbObject.emotion);
+            orbDialogue = ChooseDialogue(orbObject.emotion);
             // Null means this emotion's hint was already shown; empty means an emotion with no
             // hint.
-            if (bookDlgHeader == "" || bookDlgHeader == null)
+            if (orbDialogue == "" || orbDialogue == null)
             {
                 return true;
             }
 
             // Passes the chosen text and header instead of the trigger's preset dialogue.
-            GetComponent<DialogueTrigger>()?.TriggerDialogue(bookDlgHeader, dlgHeader);
+            GetComponent<DialogueTrigger>()?.TriggerDialogue(orbDialogue, dlgHeader);
         }
         return true;
     }

@@ -24,9 +24,9 @@ public class PauseLogic : MonoBehaviour
             {
                 // Objects tagged RunningAudio are destroyed rather than paused, and resuming does
                 // not bring them back.
-                foreach (GameObject i in GameObject.FindGameObjectsWithTag("RunningAudio"))
+                foreach (GameObject audioObject in GameObject.FindGameObjectsWithTag("RunningAudio"))
                 {
-                    Destroy(i);
+                    Destroy(audioObject);
                 }
                 GameManager.PlayState.isPaused = true;
 

@@ -99,9 +99,7 @@ public class PopUpBox : MonoBehaviour
                 float easedT = Easing.Quadratic.Out(t);
                 
                 
-                Vector2 anchPos = rectTransform.anchoredPosition;
-                anchPos = Vector2.Lerp(outPosition, inPosition, easedT);
-                rectTransform.anchoredPosition = anchPos;
+                rectTransform.anchoredPosition = Vector2.Lerp(outPosition, inPosition, easedT);
                 
             },
             lerpSpeed,
@@ -135,9 +133,7 @@ public class PopUpBox : MonoBehaviour
                 float easedT = Easing.Quadratic.In(t);
                 
                 
-                Vector2 anchPos = rectTransform.anchoredPosition;
-                anchPos = Vector2.Lerp(inPosition, outPosition, easedT);
-                rectTransform.anchoredPosition = anchPos;
+                rectTransform.anchoredPosition = Vector2.Lerp(inPosition, outPosition, easedT);
                 
             },
             lerpSpeed,

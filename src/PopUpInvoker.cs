@@ -68,9 +68,9 @@ public class PopUpInvoker : MonoBehaviour
         }
 
         // Running audio is destroyed here in the same way as on pause.
-        foreach (GameObject i in GameObject.FindGameObjectsWithTag("RunningAudio"))
+        foreach (GameObject audioObject in GameObject.FindGameObjectsWithTag("RunningAudio"))
         {
-            Destroy(i);
+            Destroy(audioObject);
         }
 
         // An unfinished fade is force-completed first, so two fades never run at once.

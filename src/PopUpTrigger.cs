@@ -14,7 +14,7 @@ public class PopUpTrigger : InvokerTouchableObject
     protected override void Start()
     {
         base.Start();
-        FindObjectOfType<PopUpInvoker>().signalBus.On("popUpClose", OnPopUpClose);
+        FindObjectOfType<PopUpInvoker>().signalBus.On(PopUpInvoker.Signals.PopUpClose, OnPopUpClose);
     }
 
     public override bool TouchBy(IActor toucher, Vector2 position)
@@ -46,7 +46,7 @@ public class PopUpTrigger : InvokerTouchableObject
     {
         if (isTouched)
         {
-            FindObjectOfType<PopUpInvoker>().signalBus.Off("popUpClose", OnPopUpClose);
+            FindObjectOfType<PopUpInvoker>().signalBus.Off(PopUpInvoker.Signals.PopUpClose, OnPopUpClose);
             Destroy(this);
         }
     }

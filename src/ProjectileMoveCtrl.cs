@@ -20,7 +20,6 @@ public class ProjectileMoveCtrl : BaseMoveCtrl
         if(!Blast) return;
         // Requires at least one "movebox" collider, otherwise indexing [0] throws.
         moveCollider = Blast.CollisionCtrl.GetCollidersWithLayer("movebox")[0];
-        ColliderLayerComp moveBoxComp = moveCollider.GetComponent<ColliderLayerComp>();
         ColliderLayerComp hitBoxComp = Blast.HitBox.GetComponent<ColliderLayerComp>();
 
         hitBoxComp.OnDetectCollisionEnter(OnAtkEnter);
@@ -63,10 +62,10 @@ public class ProjectileMoveCtrl : BaseMoveCtrl
             {
                 VFXManager vfxMan = FindAnyObjectByType<VFXManager>();
                 int emoIndex = GameManager.GetEmotionIndex(Blast.emotion);
-                // Random.Range(int, int) excludes the max, so perm is 0 or 1, picking one of the
-                // first two palettes.
-                int perm = UnityEngine.Random.Range(0, 2);
-                Color color = GameManager.ColorPalettes.palettes[perm][emoIndex];
+                // Random.Range(int, int) excludes the max, so paletteIndex is 0 or 1, picking one of
+                // the first two palettes.
+                int paletteIndex = UnityEngine.Random.Range(0, 2);
+                Color color = GameManager.ColorPalettes.palettes[paletteIndex][emoIndex];
 
                 vfxMan?.SpawnVFX("pow", damagable.HurtBox.transform.position, UnityEngine.Random.Range(0f, 360f), color);
             }

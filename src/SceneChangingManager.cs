@@ -31,9 +31,9 @@ public class SceneChangingManager : MonoBehaviour
         
         progressBar.value = 0;
         
-        AsyncOperation scene = SceneManager.LoadSceneAsync(sceneName);
+        AsyncOperation loadOperation = SceneManager.LoadSceneAsync(sceneName);
         // Holds the new scene back until the bar has filled.
-        scene.allowSceneActivation = false;
+        loadOperation.allowSceneActivation = false;
 
 
         
@@ -59,14 +59,14 @@ public class SceneChangingManager : MonoBehaviour
         do
         {
             await Task.Yield();
-            progress = scene.progress;
+            progress = loadOperation.progress;
             
         } while (progress < 0.9f);
 
         SceneManager.UnloadSceneAsync(SceneManager.GetActiveScene().name);
         
 
-        scene.allowSceneActivation = true;
+        loadOperation.allowSceneActivation = true;
 
         toShow.SetActive(false);
 

@@ -20,11 +20,11 @@ public class SkipToNextScene : MonoBehaviour
         if (Input.GetKeyDown(KeyCode.F7))
         {
             loading.SetActive(true);
-            foreach (GameObject i in toHide)
+            foreach (GameObject objectToHide in toHide)
             {
-                if (i != null)
+                if (objectToHide != null)
                 {
-                    i.SetActive(false);
+                    objectToHide.SetActive(false);
                 }
             }
             SceneManager.LoadScene("AvaPart1");

@@ -14,10 +14,10 @@ public class TreeLiveness : MonoBehaviour
     {
         // The sway is an absolute offset from the starting Z angle, so it never drifts. It swings
         // ±swayAmount degrees with a period of 2π/swaySpeed seconds, about 6.3 s at speed 1.
-        float swayAmount = Mathf.Sin(Time.time * swaySpeed) * this.swayAmount;
+        float swayAngle = Mathf.Sin(Time.time * swaySpeed) * swayAmount;
 
 
-        Vector3 newRotation = _initialRotation + new Vector3(0, 0, swayAmount);
+        Vector3 newRotation = _initialRotation + new Vector3(0, 0, swayAngle);
 
         transform.eulerAngles = newRotation;
     }

@@ -89,8 +89,6 @@ public class WispMoveCtrl : BaseMoveCtrl
 
     public override bool CheckCollisions()
     {
-        float delta = Time.fixedDeltaTime;
-
         return true;
     }    
 
@@ -105,7 +103,6 @@ public class WispMoveCtrl : BaseMoveCtrl
         // A missing or non-kinematic body is not moved.
         if(!body || !body.isKinematic) return false;
         float delta = Time.fixedDeltaTime;
-        float lookingDist = (collisionOffset);
         body.MovePosition(body.position + direction * moveSpd * delta);
         return true;
     }

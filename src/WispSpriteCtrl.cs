@@ -89,8 +89,7 @@ public class WispSpriteCtrl : BaseSpriteCtrl
             return false;
         }
         
-        float speedMult = speedMultiplier;
-        animator.speed = currentAnimObj.speed * speedMult;
+        animator.speed = currentAnimObj.speed * speedMultiplier;
         
         animStateName = currentAnimObj.animations[animIndex];
         prevAnimation = currentAnimation; 

@@ -104,7 +104,7 @@ namespace Dialogue_Scripts
             dialogueTimer = GameManager.Timer.SetTimeout(() => DisplayNextSentence(), dialogueWaitTime, TimeProcessMode.IDLE);
 
             // Emitted after the dequeue, so listeners see only the sentences still to come.
-            GameManager.SignalBus.Emit<Queue<string>>("nextSentence", sentences);
+            GameManager.SignalBus.Emit<Queue<string>>(GameManager.Signals.NextSentence, sentences);
         }
 
         public void SkipDialogue()
